@@ -1,0 +1,704 @@
+using CommonUtilities.ProcessUtilities;
+using libsp14bin;
+using OnGuardMigrationWizard.Resources;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography;
+using System.Threading;
+using CommonUtilities.AcsWebservices;
+using CommonUtilities.Interfaces;
+
+namespace OnGuardMigrationWizard.Utilities.Conversion
+{
+    internal static partial class Conversion
+    {
+        private const int IPSDCU_SLEEP_AFTER_UPGRADE = 120000;  // ~120 sec.
+
+        private const int TP_SLEEP_AFTER_UPGRADE = 120000; // ~120 sec.
+        private const int TP_SLEEP_AFTER_NETPARAMS_CHG = 60000; //~60 sec.
+        private const int TP_SLEEP_AFTER_PASS_CHG = 210000; // ~210 sec.
+
+        private const int GETPANELINFO_TIMEOUT = 10000; // 10 sec.
+
+        private const int UPGRADE_TIMEOUT = 5 * 60 * 1000;  // 5 min.
+
+        private const int PANEL_PING_SLEEP = 10000; // 10 sec.
+        private const int PANEL_PING_COUNT = 24;    // 4 min.
+
+        // Firmware versions
+        private const string IPSDCU_VERSION = "5.4.1";
+        private const string DIRECDOOR_VERSION = "2.4.2";
+        private const string TRUPORTAL_VERSION = "4.3.1";
+        private const string PRE_SP1_VER = "1.60.122";
+        private const string NGP_VERSION = "1.4.12";
+
+        // Upgrade executable
+        private const string NGP_UPGRADE_EXE = "winngpupdate.exe";
+
+        // Firmware binaries
+        private const string DD_BIN_PATH = "Ddoor.bin";
+        private const string NGP_BIN_PATH = "NGP.bin";
+
+        // truPortal_passwords_plugin_4135048727.lff
+        private const string PASSWORDS_PLUGIN_NAME = "truPortal_passwords_plugin_4135048727.lff";
+
+        // Conversion check support file name
+        private const string NGP_CONFIGURATION_PATCH_UPLOADED = "pswdpatch.html";
+
+        // Size of a total upload progress bar
+        public const int PROGRESSBARMAX = 13;
+
+        /// <summary>
+        /// Migrates a legacy IP-SDCU panel to DirecDoor firmware. The steps run in a fixed order:
+        /// tool, binary, checksum, address, current version, flash, reboot wait, new version check.
+        /// Any failing step records one event, sets the status to ConversionFailed and returns the
+        /// report at once.
+        /// </summary>
+        public static ConversionReport UpgradeToDirecDoor(IPSDCUData ipsdcu, byte[] hash, ConversionTimer maxTime)
+        {
+            var report = new ConversionReport(ipsdcu.Name, ipsdcu.IPAddress, ipsdcu.SerialNumber.ToString());
+            report.AddEvent(StringResources.ConversionStarted);
+            ipsdcu.Status = StringResources.Converting;
+
+            // Check if winngpupdate.exe exists
+            if (!File.Exists(NGP_UPGRADE_EXE))
+            {
+                report.AddEvent(StringResources.WINNGPUPDATEMISSING);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+
+            // Check if the neccessary binary is dropped in package folder
+            if (!File.Exists(DD_BIN_PATH))
+            {
+                report.AddEvent(StringResources.BINFILEISMISSING);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+
+            // Check the CRC of the file
+            var checksum = hash ?? DD_BIN_HASH; //assign default hash if no checksum was specified
+            if (!ValidateFileCRC(DD_BIN_PATH, checksum))
+            {
+                report.AddEvent(StringResources.BINCRCERROR);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+
+            report.AddEvent(StringResources.CheckingIPaddress);
+            string errStr;
+            if (!IsValidIPAddress(ipsdcu.IPAddress, out errStr))
+            {
+                report.AddEvent(StringResources.ConvFailedIvalidIPaddress);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+
+            report.AddEvent(StringResources.CheckingIPSDCUversion);
+            // The panel must report exactly IPSDCU_VERSION. A panel already on DIRECDOOR_VERSION
+            // is rejected as already converted, not flashed again.
+            if (!ValidateIPSDCUVersion(ipsdcu.IPAddress, out errStr))
+            {
+                report.AddEvent(errStr);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+
+            // Start the upgrade, it can take some time
+            ipsdcu.Status = StringResources.Partitions + " 0/4";
+
+            var panelUpgOutput = new PanelUpgradeOutputHandler(progress =>
+            {
+                ipsdcu.Status = StringResources.Partitions + " " + progress + "/4";
+            }, report);
+
+            report.AddEvent(StringResources.Flashing);
+            var sw = new Stopwatch();
+            sw.Start();
+            // A false result means the tool failed to launch or ran past UPGRADE_TIMEOUT. A flash
+            // error the tool only prints is caught by the _bFlashingError check after this.
+            if (!Upgrade(ipsdcu.IPAddress, DD_BIN_PATH, panelUpgOutput))
+            {
+                report.AddEvent(StringResources.ExecutionErrorOrTimeout);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+            sw.Stop();
+            // Adds the negative of the time left under UPGRADE_TIMEOUT to maxTime. For example, a
+            // flash that ends after 100000 ms adds -(300000 - 100000) = -200000.
+            maxTime.Add(-(UPGRADE_TIMEOUT - sw.ElapsedMilliseconds));
+
+            // Check the output to find it errors has occured during flashing
+            if (panelUpgOutput._bFlashingError)
+            {
+                report.AddEvent(StringResources.PanelFlashingError);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+
+            ipsdcu.Status = StringResources.Rebooting;
+            // Blocks the calling thread for the full 120 s before any version poll.
+            // ValidateDirecDoorVersion then adds up to 24 more attempts, 10 s apart.
+            Thread.Sleep(IPSDCU_SLEEP_AFTER_UPGRADE);
+
+            report.AddEvent(StringResources.CheckingDirecDoorVersion);
+            if (!ValidateDirecDoorVersion(ipsdcu.IPAddress, out errStr))
+            {
+                report.AddEvent(errStr);
+                ipsdcu.Status = StringResources.ConversionFailed;
+                return report;
+            }
+
+            report.AddEvent(StringResources.ConversionSuccessful);
+            ipsdcu.Status = StringResources.ConversionSuccessful;
+            ipsdcu.IsMigrated = true;
+
+            return report;
+        }
+
+        // Returns whether the conversion step was started or not (There are some other tasks too, e.g. ip polling)
+        public static bool UpgradeToNGP(string ipAddr, string serialNumber, string revision,
+            Action<int> setProgress, Action<string> setStatus, out ConversionReport report,
+            string username, string password, IWebService serviceClient)
+        {
+            report = new ConversionReport("truPortal", ipAddr, serialNumber);
+
+            setProgress(0);
+            // Register and assign a fancier adding event function to use it comfortably
+            Action<ConversionReport, string> addEvent = (pReport, text) =>
+            {
+                pReport.AddEvent(text);
+                setStatus(text);
+            }; // lambda func for conciseness
+            addEvent(report, StringResources.ConversionStarted);
+
+
+            // Check if winngpupdate.exe and NGP.bin exist:
+
+            if (!File.Exists(NGP_UPGRADE_EXE))
+            {
+                addEvent(report, StringResources.WINNGPUPDATEMISSING);
+                return false;
+            }
+            // Stays null only on the early return paths. Past the check below it holds a loaded
+            // container whose items carry only type, signing-version and version fields.
+            Container firmwareContainer = null;
+            // Check if the neccessary NGP binary is dropped in package folder and is restorable.
+            if (!File.Exists(NGP_BIN_PATH) || !LoadNGPBinItems(out firmwareContainer, NGP_BIN_PATH) ||
+                !ValidateItemsTags(firmwareContainer))
+            {
+                addEvent(report, StringResources.BINFILEISMISSING);
+                return false;
+            }
+
+            // Check the CRC of the file
+            var checksum = GetChecksumFromArgs("-NGP") ?? NGP_BIN_HASH; //assign default hash if no checksum was specified
+            if (!ValidateFileCRC(NGP_BIN_PATH, checksum))
+            {
+                addEvent(report, StringResources.BINCRCERROR);
+                return false;
+            }
+
+            addEvent(report, StringResources.OpeningWebServices);
+            string connectedUrlBase;
+            bool isSecureConnection;
+            // Passing true lets the client also try https. isSecureConnection is read later by
+            // WaitForPanel to pick the scheme.
+            if (!serviceClient.IsWebServiceAvailable(ipAddr, out connectedUrlBase, true, out isSecureConnection)) // If don't have to try https: change 2nd bool to false
+            {
+                report.AddEvent(StringResources.CouldntOpenWebServices);
+                addEvent(report, StringResources.ConversionFailed);
+                return false;
+            }
+            setProgress(2);
+
+            // Check if DHCP is on - if yes, switch it off
+            addEvent(report, StringResources.CheckingDynamicIP);
+            try
+            {
+                var newParams = serviceClient.GetNetworkParameters(username, password);
+                setProgress(3);
+                // Only the first network parameter set is checked and changed. An empty result
+                // throws, and the catch below turns that into a failure.
+                if (newParams[0].usingDHCP == 1)
+                {
+                    addEvent(report, StringResources.SettingStaticIP);
+                    newParams[0].usingDHCP = 0;
+                    serviceClient.ModifyNetworkParameters(username, password, newParams[0]);
+                    // Waits 60 s so the panel can apply its static address before any upload.
+                    Thread.Sleep(TP_SLEEP_AFTER_NETPARAMS_CHG);
+                }
+            }
+            catch (Exception ex)
+            {
+                report.AddEvent(StringResources.ExceptionOnCheckingDHCP + ex.Message);
+                setStatus(StringResources.ConversionFailed);
+                return false;
+            }
+
+            setProgress(4);
+
+            var uploadReady = false;
+            // Revisions newer than PRE_SP1_VER receive each signed item of NGP.bin. Older ones
+            // first get the passwords plugin and a reboot. The revision must parse as a Version,
+            // or the constructor throws here, outside any catch.
+            if (new Version(revision).CompareTo(new Version(PRE_SP1_VER)) > 0)
+            {
+                // Every item is sent under the same name, "signed.content". The loop stops at the
+                // first failed upload.
+                foreach (var item in firmwareContainer.Items)
+                {
+                    uploadReady = UploadFile(ipAddr, username, password, serviceClient, item.Data,
+                        item.Data.Length, "signed.content", FileTypes.SIGNEDUPDATE, ref report);
+                    if (!uploadReady)
+                    {
+                        addEvent(report, StringResources.ConversionFailed);
+                        return false;
+                    }
+                }
+            }
+            else
+            {
+                // Upload the passwords patch file - file is not checked, when upload finishes switching to https
+                addEvent(report, StringResources.UploadingPswdPatch);
+                uploadReady = UploadFile(ipAddr, username, password, serviceClient, lffBytes,
+                    lffBytes.Length, PASSWORDS_PLUGIN_NAME, FileTypes.LFF, ref report);
+                if (!uploadReady)
+                {
+                    addEvent(report, StringResources.ConversionFailed);
+                    return false;
+                }
+
+                // Wait for the panel to reboot with new passwords and is pingable
+                if (!WaitForPanel(ipAddr, TP_SLEEP_AFTER_PASS_CHG, isSecureConnection))
+                {
+                    addEvent(report, StringResources.CouldntConnectPanelPswdChg);
+                    addEvent(report, StringResources.ConversionFailed);
+                    return false;
+                }
+            }
+
+            setProgress(7);
+            // Start the upgrade
+            var panelUpgOutput = new PanelUpgradeOutputHandler(progress =>
+            {
+                setProgress(7 + progress);
+            }, report);
+
+            // Login only confirms the credentials still work after the earlier steps. Any
+            // exception counts as failure.
+            if (!Login(username, password, serviceClient))
+            {
+                addEvent(report, StringResources.ExecutionErrorOrTimeout);
+                return false;
+            }
+            addEvent(report, StringResources.Flashing);
+            if (!Upgrade(ipAddr, NGP_BIN_PATH, panelUpgOutput))
+            {
+                addEvent(report, StringResources.ExecutionErrorOrTimeout);
+                return false;
+            }
+
+            // Check the output to find it errors has occured during flashing
+            if (panelUpgOutput._bFlashingError)
+            {
+                addEvent(report, StringResources.PanelFlashingError);
+                return false;
+            }
+
+            Thread.Sleep(TP_SLEEP_AFTER_UPGRADE);
+
+            addEvent(report, StringResources.CheckingNGPVersion);
+            string errStr;
+            if (!ValidateNGPVersion(ipAddr, out errStr))
+            {
+                addEvent(report, errStr);
+                return false;
+            }
+
+            setProgress(PROGRESSBARMAX);
+            addEvent(report, StringResources.ConversionSuccessful);
+            return true;
+        }
+
+        // Tries to reach the given path of a panel until totalTime (ms) elapses
+        private static bool WaitForPanel(string ipAddr, int totalTime, bool isSSL)
+        {
+            // Sleeps before every try, including the first, whenever totalTime is positive. With
+            // 210000 ms and 10000 ms steps that gives 21 tries. With zero or less it makes one
+            // immediate try.
+            var webClient = new WebClient();
+            bool found = false;
+            uint elapsedTime = 0;
+            do
+            {
+                if (totalTime > 0)
+                {
+                    Thread.Sleep(PANEL_PING_SLEEP);
+                    elapsedTime += PANEL_PING_SLEEP;
+                }
+                try
+                {
+                    // Any response from the page counts as reachable. The stream is opened and
+                    // then closed at once.
+                    using (webClient.OpenRead((isSSL ? "https://" : "http://") + ipAddr + "/" + NGP_CONFIGURATION_PATCH_UPLOADED))
+                    {
+                    }
+                    found = true;
+                }
+                catch (Exception) { }
+
+            } while (!found && elapsedTime < totalTime);
+            webClient.Dispose();
+
+            return found;
+        }
+
+        private static bool Login(string username, string password, IWebService serviceClient)
+        {
+            // Login to the panel to see it's connectable
+            var userProfile = false;
+            User[] user = null;
+            try
+            {
+                user = serviceClient.Login(username, password);
+                if (user.Length > 0)
+                {
+                    userProfile = true;
+                }
+            }
+            catch { }
+
+            return userProfile;
+        }
+
+        private static bool UploadFile(string ipAddr, string username, string password, IWebService serviceClient, byte[] bytes,
+            int fileSize, string fileName, FileTypes fileType, ref ConversionReport report)
+        {
+            var sessionKey = "";
+            try
+            {
+                sessionKey = serviceClient.GetSessionKey(username, password);
+            }
+            catch (Exception e)
+            {
+                report.AddEvent(StringResources.FailedSessionKeyForFileUpload + e.Message);
+                return false;
+            }
+
+            // Sends the file in blocks of 10000 bytes. The first block goes as NEW and later ones
+            // as IN_PROGRESS. The block that reaches fileSize goes as COMPLETED. For example,
+            // 25000 bytes go out as 10000 NEW, 10000 IN_PROGRESS, then 5000 COMPLETED.
+            var block = new byte[10000];
+            var offset = 0L;
+            var read = 0;
+
+            var uploadState = UploadState.NEW;
+            try
+            {
+                do
+                {
+                    var remainingBytes = fileSize - offset;
+                    read = remainingBytes >= 10000 ? 10000 : (int) remainingBytes;
+                    Buffer.BlockCopy(bytes, (int) offset, block, 0, read);
+
+                    // The first block always keeps NEW, even when it already holds the whole file.
+                    // A file of 10000 bytes or less therefore never reaches COMPLETED in that
+                    // first pass.
+                    uploadState = (UploadState)((offset == 0)
+                                      ? uploadState
+                                      : (offset + read < fileSize ? UploadState.IN_PROGRESS : UploadState.COMPLETED));
+                    if (read < 10000)
+                    {
+                        // Shrinks the buffer so the last, shorter block is sent without stale
+                        // trailing bytes. After a resize the buffer stays small.
+                        Array.Resize(ref block, read);
+                    }
+                    serviceClient.WriteMultipartFile(username, password, sessionKey, fileName, fileType,
+                        ChecksumTypes.MD5, (uint)fileSize, (uint)read, block, (UploadState)uploadState);
+                    offset += read;
+                } while (uploadState != UploadState.COMPLETED);
+
+                // Validate the file - if passwords, reboot and switch to https; on NGP switch to https
+                if (fileType == FileTypes.LFF)
+                {
+                    // Only the LFF passwords plugin is validated here, with controller type 1. The
+                    // https request after it has its result and errors ignored.
+                    serviceClient.ValidateFirmwareCksum(username, password, fileName, 1); // == Controller type
+
+                    using (var wp = new WebClient())
+                    {
+                        try
+                        {
+                            using (wp.OpenRead("https://" + ipAddr))
+                            {
+                                //https
+                            }
+                        }
+                        catch (Exception) { }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // Records the offset reached, so a failed upload shows how many bytes were sent.
+                report.AddEvent(StringResources.FailedAttemptUploadingFile + fileName + 
+                                StringResources.AtOffset + offset + ", " + StringResources.Error + " - " + ex.Message);
+                return false;
+            }
+            report.AddEvent(StringResources.FileUploadComplete);
+            return true;
+        }
+
+
+        private static bool ValidateIPSDCUVersion(string ipAddr, out string errStr)
+        {
+            return ValidatePanelVersion(ipAddr, IPSDCU_VERSION, DIRECDOOR_VERSION, out errStr);
+        }
+
+        /// <summary>
+        /// Polls up to PANEL_PING_COUNT (24) times, 10 s apart, about 4 minutes. It succeeds on the
+        /// first reading that equals DIRECDOOR_VERSION.
+        /// </summary>
+        private static bool ValidateDirecDoorVersion(string ipAddr, out string errStr)
+        {
+            errStr = "";
+            for (var i = 0; i < PANEL_PING_COUNT; i++)
+            {
+                if (ValidatePanelVersion(ipAddr, DIRECDOOR_VERSION, out errStr))
+                {
+                    return true;
+                }
+                Thread.Sleep(PANEL_PING_SLEEP);
+            }
+            return false;
+        }
+
+        private static bool ValidateTruPortalVersion(string ipAddr, out string errStr)
+        {
+            return ValidatePanelVersion(ipAddr, TRUPORTAL_VERSION, NGP_VERSION, out errStr);
+        }
+
+        private static bool ValidateNGPVersion(string ipAddr, out string errStr)
+        {
+            errStr = "";
+            for (var i = 0; i < PANEL_PING_COUNT; i++)
+            {
+                if (ValidatePanelVersion(ipAddr, NGP_VERSION, out errStr))
+                {
+                    return true;
+                }
+                Thread.Sleep(PANEL_PING_SLEEP);
+            }
+            return false;
+        }
+
+        // Upgrade, executing the firmware binary
+        private static bool Upgrade(string ipAddr, string binPath, IProcessOutputHandler outHndlr)
+        {
+            // Any ":port" suffix is stripped, because the tool takes only the host address.
+            string parameters = " -p " + StripPortFromIP(ipAddr) + " -s -i -f \"" + binPath + "\" -j 250 -a";
+            return ProcessUtilities.LaunchConsoleProgram(NGP_UPGRADE_EXE, parameters, outHndlr, UPGRADE_TIMEOUT, true);
+        }
+
+        // Obtain the panel info
+        private static PanelInfoOutputHandler GetPanelInfo(string ipAddr)
+        {
+            var piOp = new PanelInfoOutputHandler();
+            // A null result means the tool failed or passed GETPANELINFO_TIMEOUT (10 s).
+            if (!ProcessUtilities.LaunchConsoleProgram(NGP_UPGRADE_EXE, " -p " + StripPortFromIP(ipAddr) + " -r ", piOp, GETPANELINFO_TIMEOUT, true))
+            {
+                piOp = null;
+            }
+
+            return piOp;
+        }
+
+        // Check the version of the firmware of the panel given in ipAddr - version check can be neglected or made
+        // optional by assigning null to the appropriate parameter
+        private static bool ValidatePanelVersion(string ipAddr, string fromVersion, string toVersion,
+            out string errStr)
+        {
+            var isValid = true;
+            errStr = "";
+
+            var output = GetPanelInfo(ipAddr);
+            if (output == null)
+            {
+                errStr = "Panel info failed - Could not connect to the panel";
+                isValid = false;
+            }
+            else if (output._panelFirmwareVersion == toVersion)
+            {
+                errStr = "Conversion Not Needed - Already Converted";
+                isValid = false;
+            }
+            else if (output._panelFirmwareVersion != fromVersion)
+            {
+                errStr = "Invalid version (" + output._panelFirmwareVersion + ")";
+                isValid = false;
+            }
+            return isValid;
+        }
+
+        // Polling version
+        private static bool ValidatePanelVersion(string ipAddr, string toVersion,
+            out string errStr)
+        {
+            var isValid = true;
+            errStr = "";
+
+            var output = GetPanelInfo(ipAddr);
+            if (output == null)
+            {
+                errStr = "Panel info failed - Could not connect to the panel";
+                isValid = false;
+            }
+            else if (output._panelFirmwareVersion != toVersion)
+            {
+                errStr = "Panel conversion failed - Invalid version (" + output._panelFirmwareVersion + ")";
+                isValid = false;
+            }
+            return isValid;
+        }
+
+        // Validates the given IP address and it's port if it contains one
+        private static bool IsValidIPAddress(string ipAddr, out string errStr)
+        {
+            errStr = "";
+
+            // Only the part before the first ':' is parsed. Any port text after it is not checked.
+            var temp = ipAddr.Split(':');
+            var rv = false;
+            try
+            {
+                IPAddress ip;
+                rv = IPAddress.TryParse(temp[0], out ip);
+                if (!rv)
+                {
+                    errStr = "Ivalid IP address";
+                }
+            }
+            catch (ArgumentException)
+            {
+                errStr = "IP address can't contain Unicode characters";
+            }
+
+            return rv;
+        }
+        
+        // Returns IP without port number if there any
+        private static string StripPortFromIP(string ipAddress)
+        {
+            var temp = ipAddress.Split(':');
+
+            return temp[0];
+        }
+
+        // Validate the CRC of the file given in file argument
+        private static bool ValidateFileCRC(string binFilePath, byte[] binHash)
+        {
+            // Reads the whole file into memory and compares its MD5 hash with binHash.
+            var md5 = MD5.Create();
+
+            var bytes = File.ReadAllBytes(binFilePath);
+            var hash = md5.ComputeHash(bytes);
+
+            // ReSharper disable once ConvertIfStatementToReturnStatement
+            if (isArraysEqual(binHash, hash))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        private static bool isArraysEqual(byte[] a1, byte[] a2)
+        {
+            if (a1.Length != a2.Length)
+            {
+                return false;
+            }
+
+            for (var i = 0; i < a1.Length; i++)
+            {
+                if (a1[i] != a2[i])
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        public static byte[] GetChecksumFromArgs(string opt)
+        {
+            byte[] chksum = null;
+            string[] args = Environment.GetCommandLineArgs();
+            var isNextArg = false;
+
+            foreach (string arg in args)
+            {
+                if (isNextArg)
+                {
+                    isNextArg = false;
+                    var tempArray = new List<byte>();
+                    foreach (string item in arg.Split(','))
+                    {
+                        // Entries that are not valid hex are dropped without notice. Values above
+                        // 0xFF are cut down to their low byte by the cast. A shorter array then
+                        // fails the length check during checksum validation.
+                        try { tempArray.Add((byte)Convert.ToInt16(item.Trim(), 16)); }
+                        catch (Exception) { }
+                    }
+                    chksum = tempArray.ToArray();
+                    // Only the first occurrence of the option is used. If the option is the last
+                    // argument, the result stays null.
+                    break;
+                }
+
+                if (arg == opt)
+                    isNextArg = true;
+            }
+
+            return chksum;
+        }
+
+        private static bool LoadNGPBinItems(out Container firmwareContainer, string ngpPath)
+        {
+            try
+            {
+                firmwareContainer = new Container(ngpPath);
+            }
+            catch
+            {
+                firmwareContainer = null;
+                return false;
+            }
+
+            return true;
+        }
+
+        private static bool ValidateItemsTags(Container firmwareContainer)
+        {
+            bool rv = true;
+            // Returns false if any field of any item is outside the three allowed tags. A
+            // container with no items passes.
+            firmwareContainer.Items.ForEach(item =>
+            {
+                foreach (Container.Field field in item.Fields.Keys)
+                    if (field != Container.Field.FIELD_TYPE && field != Container.Field.FIELD_SIGNING_VERSION &&
+                        field != Container.Field.FIELD_VERSION)
+                    {
+                        rv = false;
+                        break;
+                    }
+            });
+
+            return rv;
+        }
+
+    }
+}
