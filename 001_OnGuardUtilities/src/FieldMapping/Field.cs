@@ -48,5 +48,10 @@ namespace OnGuardUtilities.FieldMapping
         public Field(int id, Func<O, T> get) : this(id, null, get)
         {
         }
+
+        public Field(int id, Action<O, T> set, Func<O, T> get)
+            : base(id, set == null ? (Action<object, object>)null : (o, v) => set((O)o, (T)v), get == null ? (Func<object, object>)null : o => get((O)o))
+        {
+        }
     }
 }
