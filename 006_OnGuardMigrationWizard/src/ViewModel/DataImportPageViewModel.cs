@@ -13,7 +13,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using CommonWizard.ViewModel;
-using OnGuardUtilities.Interfaces;
 
 namespace OnGuardMigrationWizard.ViewModel
 {
@@ -53,6 +52,7 @@ namespace OnGuardMigrationWizard.ViewModel
             ElapsedTime = 0;
             PageName = @StringResources.DataImportPageTitle;
             ImportCommand = new RelayCommand(OnImport, CanImport);
+            DeleteImportedCommand = new RelayCommand(OnDeleteImported, CanDeleteImported);
             ImportButtonLabel = StringResources.Import;
             DeleteImportedButtonLabel = StringResources.Delete;
             
@@ -292,8 +292,8 @@ namespace OnGuardMigrationWizard.ViewModel
                     catch
                     {
                         ImportLog(string.Format(StringResources.ImportPersonErrorLog,
-                            person.Cardholder.GetTextField(OGTextFieldId.First_Name) + " " +
-                            person.Cardholder.GetTextField(OGTextFieldId.Last_Name)), true);
+                            person.Cardholder.GetTextField(OGTextFieldId.kFirstName) + " " +
+                            person.Cardholder.GetTextField(OGTextFieldId.kLastName)), true);
                         person.ImportedWithErrors = true;
                     }
                     // Badges are added, and the person is recorded as imported, only when
@@ -329,8 +329,8 @@ namespace OnGuardMigrationWizard.ViewModel
                             {
                                 ImportLog(string.Format(StringResources.ImportBadgeErrorLog,
                                     badge.cardNumber,
-                                    person.Cardholder.GetTextField(OGTextFieldId.First_Name) + " " +
-                                    person.Cardholder.GetTextField(OGTextFieldId.Last_Name)), true);
+                                    person.Cardholder.GetTextField(OGTextFieldId.kFirstName) + " " +
+                                    person.Cardholder.GetTextField(OGTextFieldId.kLastName)), true);
                                 person.ImportedWithErrors = true;
                             }
                         }

@@ -2,7 +2,6 @@ namespace OnGuardMigrationWizard.ViewModel
 {
     using CommonWizard.ViewModel;
     using OnGuardMigrationWizard.Model;
-    using OnGuardMigrationWizard.Properties;
     using OnGuardMigrationWizard.Resources;
     using OnGuardUtilities.API;
     using System.Collections.Generic;

@@ -5,7 +5,7 @@ namespace OnGuardMigrationWizard.ViewModel
     using CommonUtilities.WebService;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Ioc;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using OnGuardMigrationWizard.Model;
 
     /// <summary>
