@@ -352,10 +352,10 @@ namespace OnGuardMigrationTest
             {
                 KeyValuePair<OnGuardMigrationWizard.Model.TruPortalField.FieldType, OnGuardUtilities.FieldMapping.OnGuardField.FieldType> pair
                    = _configuration.FieldMapping.MappingRules.First(x => x.Value == field);
-                // Only fields mapped to one of the custom fields Custom1 to Custom10 yield a
+                // Only fields mapped to one of the custom fields UserDefined1 to UserDefined10 yield a
                 // value. Every other mapping returns the empty string.
-                if (pair.Key >= OnGuardMigrationWizard.Model.TruPortalField.FieldType.Custom1 && pair.Key <=
-                OnGuardMigrationWizard.Model.TruPortalField.FieldType.Custom10)
+                if (pair.Key >= OnGuardMigrationWizard.Model.TruPortalField.FieldType.UserDefined1 && pair.Key <=
+                OnGuardMigrationWizard.Model.TruPortalField.FieldType.UserDefined10)
                 {
                     // The enum value itself is used as the index into person.Custom; an index past
                     // the end of the list gives the empty string.
