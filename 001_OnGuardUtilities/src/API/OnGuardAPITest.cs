@@ -49,9 +49,10 @@ namespace OnGuardUtilities.API
         {
 
             Random r = new Random();
-            // The key in 0..9998 is used as a suffix on item names and as a base for person and
-            // badge values. This keeps a run from reusing names left behind by an earlier run.
-            int uniqueKey = r.Next(0, 9999);
+            // The key in 1000..9998 has the four digits the PIN below needs. It is used as a suffix
+            // on item names and as a base for person and badge values. This keeps a run from
+            // reusing names left behind by an earlier run.
+            int uniqueKey = r.Next(1000, 9999);
 
             _stream.WriteLine("Random number: " + uniqueKey);
 
