@@ -14,7 +14,7 @@ namespace TruPortalPersonExport
     class Program
     {
         private static readonly Random _random = new Random();
-        private static IWebService _service = new LenelClientWrapper();
+        private static IWebService _service = new ElrevexClientWrapper();
 
         // Shell Args
         private static string _panelIP = null;
@@ -390,10 +390,9 @@ namespace TruPortalPersonExport
             // run from 000001 to 999999 once padded.
             Int32 fixedPinCount = (Int32)Math.Pow(10, pinLength);
             // PINs are drawn from 1 to 10^pinLength - 1, so with pinLength 4 the range holds 9999
-            // values and the pool tops out there. Of those, 10000 can never be reached, so this
-            // loop only ends because the second test fails as well. With pinLength 6 the pool must
-            // reach 999998 distinct values, and random draws slow down badly near the end.
-            while (existingPins.Count < 10000 || existingPins.Count < (fixedPinCount - 2)) // 10000 is good for > 6 digits but not enough for 6 digits.
+            // values. The pool stops at 10000 PINs, or at 10^pinLength - 2 when the range is
+            // smaller, so the last few values never have to be found by random draws.
+            while (existingPins.Count < 10000 && existingPins.Count < (fixedPinCount - 2))
             {
                 existingPins.Add(_random.Next(1, fixedPinCount));
             }
