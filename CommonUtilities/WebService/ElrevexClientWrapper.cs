@@ -158,7 +158,15 @@ namespace CommonUtilities.WebService
             }
             catch
             {
-                ((ICommunicationObject)channel).Abort();
+                // Under Mono, aborting a channel also closes its factory; closing it does not.
+                try
+                {
+                    ((ICommunicationObject)channel).Close();
+                }
+                catch
+                {
+                }
+
                 throw;
             }
         }
