@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Documents;
 using CommonUtilities.PanelConfig;
 
 namespace OnGuardMigrationWizard.Utilities.ConfigReport
@@ -52,14 +51,6 @@ namespace OnGuardMigrationWizard.Utilities.ConfigReport
                 string panelName = ogConfig.OG_AccLevels.TryGetValue(rule.Key, out accessLevel) ? accessLevel.name : string.Empty;
                 _document.Item(panelName + " (panel ID " + rule.Key + ") maps to " + rule.Value);
             }
-        }
-
-        /// <summary>
-        /// The report as the report page shows it.
-        /// </summary>
-        public FlowDocument Document
-        {
-            get { return _document.ToFlowDocument(); }
         }
 
         /// <summary>

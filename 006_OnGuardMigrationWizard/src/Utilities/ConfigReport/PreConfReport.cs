@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows.Documents;
 using CommonUtilities.PanelConfig;
 
 namespace OnGuardMigrationWizard.Utilities.ConfigReport
@@ -52,14 +51,6 @@ namespace OnGuardMigrationWizard.Utilities.ConfigReport
             _document.Heading("Data to import");
             _document.Item("Cardholders: " + config.OG_Cardholders.Count);
             _document.Item("Badges: " + config.OG_Cardholders.Values.Sum(it => it.badges.Count));
-        }
-
-        /// <summary>
-        /// The report as the report page shows it.
-        /// </summary>
-        public FlowDocument Document
-        {
-            get { return _document.ToFlowDocument(); }
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using System.Globalization;
 using System.IO;
 using System.Text;
-using System.Windows;
-using System.Windows.Documents;
 
 namespace OnGuardMigrationWizard.Utilities.ConfigReport
 {
@@ -62,19 +60,6 @@ namespace OnGuardMigrationWizard.Utilities.ConfigReport
         public void Save(string path)
         {
             File.WriteAllText(path, ToString(), Encoding.ASCII);
-        }
-
-        /// <summary>
-        /// The same document for a FlowDocumentScrollViewer, read from the RTF text (WPF only).
-        /// </summary>
-        public FlowDocument ToFlowDocument()
-        {
-            FlowDocument document = new FlowDocument();
-            using (MemoryStream stream = new MemoryStream(Encoding.ASCII.GetBytes(ToString())))
-            {
-                new TextRange(document.ContentStart, document.ContentEnd).Load(stream, DataFormats.Rtf);
-            }
-            return document;
         }
 
         /// <summary>
