@@ -1,3 +1,4 @@
+// Stand-in for the panel, not a panel: part of the panel web service stand-in (see Program.cs).
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using CommonUtilities.AcsWebservices;
