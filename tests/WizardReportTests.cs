@@ -1,4 +1,3 @@
-#if WIZARD_BUILDS
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -71,4 +70,3 @@ namespace Tests
         }
     }
 }
-#endif
