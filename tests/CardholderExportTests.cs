@@ -16,18 +16,7 @@ namespace Tests
     {
         private static string Run(params string[] args)
         {
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                typeof(OnGuardCardholder).Assembly.EntryPoint.Invoke(null, new object[] { args });
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
+            return ConsoleRun.Main(typeof(OnGuardCardholder).Assembly, args);
         }
 
         [Fact]

@@ -39,18 +39,7 @@ namespace Tests
 
         private static string Run(params string[] args)
         {
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Assembly.Load("OnGuardMigrationTest").EntryPoint.Invoke(null, new object[] { args });
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
+            return ConsoleRun.Main(Assembly.Load("OnGuardMigrationTest"), args);
         }
 
         private static void Write<T>(string file, List<T> list)

@@ -27,18 +27,7 @@ namespace Tests
                 program.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
             program.GetField("_numOfPersons", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                program.Assembly.EntryPoint.Invoke(null, new object[] { args });
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
+            return ConsoleRun.Main(program.Assembly, args);
         }
 
         private static string[] Args(PanelStandIn panel, string pass, params string[] more)
