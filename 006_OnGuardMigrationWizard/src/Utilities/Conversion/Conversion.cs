@@ -375,7 +375,7 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
             return userProfile;
         }
 
-        private static bool UploadFile(string ipAddr, string username, string password, IWebService serviceClient, byte[] bytes,
+        internal static bool UploadFile(string ipAddr, string username, string password, IWebService serviceClient, byte[] bytes,
             int fileSize, string fileName, FileTypes fileType, ref ConversionReport report)
         {
             var sessionKey = "";
