@@ -1,4 +1,3 @@
-#if WIZARD_BUILDS
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -253,4 +252,3 @@ namespace Tests
         }
     }
 }
-#endif
