@@ -83,8 +83,9 @@ namespace Tests
                 rules[2].OnGuardAccessLevelID = 42;
                 Assert.Equal(ErrorType.InvalidID, Assert.Single(rules[2].Errors));
                 rules[2].OnGuardAccessLevelID = MapSettings.CreateNewID;
-                // What SaveMappings stores (Mono cannot compile it: it names MessageBox).
-                Assert.Equal(new[] { (1, "All Doors"), (-1, "Do not map"), (-2, "Create new") }, rules.Select(x => (x.OnGuardAccessLevel.ID, x.OnGuardAccessLevel.Name)));
+                Assert.True(page.SaveMappings());
+                Assert.Equal(new[] { "1:1", "2:-1", "3:-2" }, session.Data.Configuration.AccessLevelMapping.MappingRules.Select(x => x.Key + ":" + x.Value));
+                Assert.Equal(new[] { "All Doors", "Do not map", "Create new" }, session.Data.MapSettings.AccessLevelMap.MappingRules.Values.Select(x => x.Value));
             }
         }
 
@@ -139,17 +140,16 @@ namespace Tests
         {
             using (var session = new WizardSession())
             {
-                // Mono cannot compile the settings and mapping pages' OnNavigateNext (they name
-                // MessageBox), so the walk goes as far as the settings page and back.
                 var intro = new IntroPageViewModel();
                 var settings = new SettingsPageViewModel(session.Data);
-                var navigator = new WizardNavigator(new WizardPageViewModel[] { intro, settings,
-                    new AccessLevelMappingPageViewModel(session.Data), new FieldMappingPageViewModel(session.Data) });
+                var levels = new AccessLevelMappingPageViewModel(session.Data);
+                var fields = new FieldMappingPageViewModel(session.Data);
+                var navigator = new WizardNavigator(new WizardPageViewModel[] { intro, settings, levels, fields });
                 Assert.Null(session.Data.MapSettings);
 
+                // Entering the settings page builds the map settings and picks segment 0, badge type 2.
                 navigator.NextCommand.Execute(null);
                 Assert.Same(settings, navigator.CurrentPage);
-                Assert.NotNull(session.Data.MapSettings);
                 Assert.Equal((0, 2), (settings.SelectedSegment, settings.SelectedBadgeType));
 
                 // A badge type of another segment keeps the user.
@@ -158,12 +158,33 @@ namespace Tests
                 navigator.NextCommand.Execute(null);
                 Assert.Same(settings, navigator.CurrentPage);
 
-                // Leaving the settings page saves the configuration.
+                // Leaving the settings page stores the choice; entering the next builds its rules.
+                settings.SelectedBadgeType = 1;
+                settings.ImportPictures = false;
                 File.Delete(ConfigCollection.SavedFile.Path);
+                navigator.NextCommand.Execute(null);
+                Assert.Same(levels, navigator.CurrentPage);
+                Assert.Equal((true, false, true), (levels.PageActive, settings.PageActive, File.Exists(ConfigCollection.SavedFile.Path)));
+                Assert.Equal((0, 1, false), (session.Data.Configuration.SegmentID, session.Data.Configuration.BadgeTypeID, session.Data.Configuration.ImportPictures));
+                Assert.Equal((0, 1), (session.Data.OnGuardManager.SelectedSegment, session.Data.OnGuardManager.SelectedBadgeType));
+                Assert.Equal(3, levels.MappingRules.Count);
+
+                // Next stores the access level rules, then the field mapping page shows its rules.
+                levels.MappingRules.ForEach(x => x.OnGuardAccessLevelID = MapSettings.CreateNewID);
+                navigator.NextCommand.Execute(null);
+                Assert.Same(fields, navigator.CurrentPage);
+                Assert.Equal(3, session.Data.Configuration.AccessLevelMapping.MappingRules.Count);
+                Assert.Equal(2, fields.MappingRules.Count);
+
+                // On the last page Next runs its hook (storing the field rules) and stays.
+                fields.MappingRules[0].OnGuardFieldID = (int)OG.Department;
+                fields.MappingRules[1].OnGuardFieldID = (int)OG.SSNO;
+                navigator.NextCommand.Execute(null);
+                Assert.Same(fields, navigator.CurrentPage);
+                Assert.Equal(OG.SSNO, session.Data.Configuration.FieldMapping.MappingRules[UserDefined2]);
+
                 navigator.PreviousCommand.Execute(null);
-                Assert.Same(intro, navigator.CurrentPage);
-                Assert.Equal((true, false), (intro.PageActive, settings.PageActive));
-                Assert.True(File.Exists(ConfigCollection.SavedFile.Path));
+                Assert.Same(levels, navigator.CurrentPage);
                 Assert.True(navigator.Close());
             }
         }

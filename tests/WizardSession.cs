@@ -64,15 +64,13 @@ namespace Tests
 
         /// <summary>
         /// Enters the settings page, which builds MapSettings and picks segment 0 and badge type 2,
-        /// and hands the choice to the manager as the page's OnNavigateNext does (Mono cannot compile
-        /// that method: it names MessageBox, and WPF is not here).
+        /// and leaves it with Next, which hands the choice to the configuration and the manager.
         /// </summary>
         public void Settle()
         {
             var settings = new SettingsPageViewModel(Data);
             settings.OnEnterPage();
-            Data.OnGuardManager.SelectedSegment = settings.SelectedSegment;
-            Data.OnGuardManager.SelectedBadgeType = settings.SelectedBadgeType;
+            Assert.True(settings.OnNavigateNext());
         }
 
         public void Dispose()

@@ -418,10 +418,7 @@ namespace OnGuardMigrationWizard.ViewModel
       }
       catch
       {
-        MessageBox.Show(
-          Application.Current.MainWindow,
-          StringResources.UnableToSaveConfigCache, StringResources.Warning,
-          MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        Dialogs.Warn(StringResources.UnableToSaveConfigCache);
       }
 
       // This always returns true. A failed save only shows a warning, so Next and Previous are
@@ -439,10 +436,7 @@ namespace OnGuardMigrationWizard.ViewModel
     {
       //Check if any mapping is null (-1)
       if (MappingRules.Find(x => x.OnGuardAccessLevelID == -1) != null &&
-        MessageBox.Show(
-          Application.Current.MainWindow,
-          StringResources.ExitMappingPageEmptyMappingQuestion, StringResources.Warning,
-          MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+        !Dialogs.AskYesNo(StringResources.ExitMappingPageEmptyMappingQuestion))
         return false;
 
       return SaveMappings();

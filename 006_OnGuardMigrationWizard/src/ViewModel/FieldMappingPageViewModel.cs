@@ -207,10 +207,7 @@ namespace OnGuardMigrationWizard.ViewModel
     {
       //Check if any mapping is null (-1)
       if (MappingRules.Find(x => x.OnGuardFieldID == -1) != null &&
-        System.Windows.MessageBox.Show(
-          System.Windows.Application.Current.MainWindow,
-          StringResources.ExitMappingPageEmptyMappingQuestion, StringResources.Warning,
-          System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) != System.Windows.MessageBoxResult.Yes)
+        !Dialogs.AskYesNo(StringResources.ExitMappingPageEmptyMappingQuestion))
         return false;
 
       //AddFieldMappingRule checks if any error is thrown and its handled in the mapping rule override
@@ -243,10 +240,7 @@ namespace OnGuardMigrationWizard.ViewModel
       }
       catch
       {
-        System.Windows.MessageBox.Show(
-          System.Windows.Application.Current.MainWindow,
-          StringResources.UnableToSaveConfigCache, StringResources.Warning,
-          System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
+        Dialogs.Warn(StringResources.UnableToSaveConfigCache);
       }
       // A failed save shows a warning but does not block navigation, because the mappings are
       // already in MapSettings.

@@ -208,7 +208,7 @@ namespace OnGuardMigrationWizard.ViewModel
             }
             catch
             {
-                MessageBox.Show(Application.Current.MainWindow, global::OnGuardMigrationWizard.Resources.StringResources.UnableToSaveConfigCache, global::OnGuardMigrationWizard.Resources.StringResources.Warning, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                Dialogs.Warn(global::OnGuardMigrationWizard.Resources.StringResources.UnableToSaveConfigCache);
             }
 
             return true;
