@@ -1,8 +1,6 @@
 using OnGuardMigrationWizard.ViewModel;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 
 namespace OnGuardMigrationWizard.View
 {
@@ -30,26 +28,11 @@ namespace OnGuardMigrationWizard.View
         }
 
         /// <summary>
-        /// Shows the report the page has built: it is written to a temporary RTF file, as Save writes
-        /// it, and read back into the viewer.
+        /// Shows the report the page has built.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            string path = Path.GetTempFileName();
-            try
-            {
-                ViewModel.WizardData.PreConfigReport.SaveConfigReport(path);
-                FlowDocument document = new FlowDocument();
-                using (FileStream stream = File.OpenRead(path))
-                {
-                    new TextRange(document.ContentStart, document.ContentEnd).Load(stream, DataFormats.Rtf);
-                }
-                PreReportReader.Document = document;
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            ReportViewer.Show(PreReportReader, ViewModel.WizardData.PreConfigReport.SaveConfigReport);
         }
     }
 }
