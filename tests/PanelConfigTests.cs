@@ -26,18 +26,10 @@ namespace Tests
         /// fields shown in the other order than their ids, and persons 4 to 260 (260 has a photo)
         /// so the persons fill more than one page of 256.
         /// </summary>
-        public class Panel : IDisposable
+        public class Panel : PanelStandIn
         {
-            private PanelHost _host = new PanelHost();
-            private string _file = Path.GetTempFileName();
-            public readonly string Address = "127.0.0.1:" + FreePort();
-
-            public Panel()
+            public Panel() : base(data =>
             {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "stubs", "panel-sample.xml")))
-                    dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-                XDocument data = XDocument.Load(Path.Combine(dir, "stubs", "panel-sample.xml"));
                 foreach (XElement field in data.Descendants("field").Where(x => (int)x.Element("enabled") != 0))
                     field.Element("displayOrder").Value = (int)field.Element("id") == 1 ? "2" : "1";
                 for (int id = 4; id <= 260; id++)
@@ -45,14 +37,8 @@ namespace Tests
                         new XElement("person", new XElement("id", id), new XElement("firstname", "P" + id), new XElement("lastname", "L"),
                             id == 260 ? new XElement("photo", Convert.ToBase64String(new byte[] { 1, 2, 3 })) : null),
                         new XElement("cards")));
-                data.Save(_file);
-                _host.Start(int.Parse(Address.Split(':')[1]), _file);
-            }
-
-            public void Dispose()
+            })
             {
-                _host.Stop();
-                File.Delete(_file);
             }
         }
 
@@ -63,19 +49,10 @@ namespace Tests
             _panel = panel;
         }
 
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         // A WSPanelConfig on the stand-in, with the client set up as the login page sets it.
         private WSPanelConfig Config(string address = null, string password = "admin")
         {
-            return new WSPanelConfig(new ElrevexClientWrapper { RethrowExceptions = true }, address ?? _panel.Address, "admin", password);
+            return new WSPanelConfig(new ElrevexClientWrapper { RethrowExceptions = true }, address ?? _panel.IP, "admin", password);
         }
 
         private WSPanelConfig Download()
@@ -103,7 +80,7 @@ namespace Tests
             stream.Position = 0;
             ws = (WSPanelConfig)formatter.Deserialize(stream);
 
-            Assert.Equal((_panel.Address, "admin", "admin"), (ws.IP, ws.user, ws.pass));
+            Assert.Equal((_panel.IP, "admin", "admin"), (ws.IP, ws.user, ws.pass));
             Assert.Equal(("1.60.130", "TP0012345"), (ws.SysInfo.revision, ws.SysInfo.serialNumber));
             Assert.Equal("Warehouse", ws.AccGrpDict[3].name);
             Assert.Equal("Input Board", ws.IOBrdDict[3].device.devName);
@@ -154,7 +131,7 @@ namespace Tests
         [InlineData(true, "admin", DL.WSCantOpenError)]
         public void DownloadFails_WithTheReason(bool noService, string password, DL error)
         {
-            WSPanelConfig ws = Config(noService ? "127.0.0.1:" + FreePort() : null, password);
+            WSPanelConfig ws = Config(noService ? "127.0.0.1:" + PanelStandIn.FreePort() : null, password);
             Assert.Equal(error, Assert.Throws<WSDownloadException>(() => ws.GetConfig(true)).error);
         }
 

@@ -12,7 +12,7 @@ namespace Tests
     /// The panel stand-in (stubs/PanelWebService) in this process, serving a copy of
     /// stubs/panel-sample.xml, optionally changed first, on a free port of 127.0.0.1 until disposed.
     /// </summary>
-    class PanelStandIn : IDisposable
+    public class PanelStandIn : IDisposable
     {
         public const string User = "admin";
         public const string Pass = "admin";
@@ -21,22 +21,26 @@ namespace Tests
 
         public PanelStandIn(Action<XDocument> change = null)
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs", "panel-sample.xml")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            XDocument data = XDocument.Load(Path.Combine(dir, "stubs", "panel-sample.xml"));
-            change?.Invoke(data);
+            XDocument data = WmiStore.LoadStubFile("panel-sample.xml", change);
             string file = Path.GetTempFileName();
             data.Save(file);
 
+            int port = FreePort();
+            _host.Start(port, file);
+            File.Delete(file);
+            IP = "127.0.0.1:" + port;
+        }
+
+        /// <summary>
+        /// A port of 127.0.0.1 that nothing listens on.
+        /// </summary>
+        public static int FreePort()
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-
-            _host.Start(port, file);
-            File.Delete(file);
-            IP = "127.0.0.1:" + port;
+            return port;
         }
 
         /// <summary>

@@ -15,13 +15,21 @@ namespace Tests
 
         public WmiStore(Action<XDocument> change = null)
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs", "wmi-seed.xml")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            XDocument store = XDocument.Load(Path.Combine(dir, "stubs", "wmi-seed.xml"));
-            change?.Invoke(store);
-            store.Save(_file);
+            LoadStubFile("wmi-seed.xml", change).Save(_file);
             Environment.SetEnvironmentVariable("WMI_STANDIN_STORE", _file);
+        }
+
+        /// <summary>
+        /// A data file of stubs/, found above the test's folder, optionally changed.
+        /// </summary>
+        public static XDocument LoadStubFile(string name, Action<XDocument> change)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", name)))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            XDocument data = XDocument.Load(Path.Combine(dir, "stubs", name));
+            change?.Invoke(data);
+            return data;
         }
 
         public void Dispose()
