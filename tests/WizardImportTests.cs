@@ -82,6 +82,10 @@ namespace Tests
                 Assert.Equal(0, page.CurrentCardholder);
                 Assert.Empty(data.Configuration.ImportedPersons.Persons);
                 Assert.Equal(new[] { 1, 2, 3 }, Persons(data).Keys);
+                // The server deletes their badges with them.
+                var badgeOwners = new List<int>();
+                data.OnGuardManager.GetBadges((key, pid, bt, cid, ic, pin, em, ue, apb, af, at, ul, al) => badgeOwners.Add(pid));
+                Assert.DoesNotContain(badgeOwners, x => x > 3);
                 Assert.All(data.OnGuardMappedCardholders, x => Assert.Equal(-1, x.ImportedID));
 
                 // Only the leading run of imported persons counts, with their errors.

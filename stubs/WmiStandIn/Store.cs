@@ -17,10 +17,21 @@ namespace System.Management
     /// An instance keeps each value as text under the property's declared name; UInt8 properties
     /// hold byte arrays, written as base64. A class without a key gets no key values. The class's
     /// lastkey attribute holds the highest key given so far, so deleted keys are not given again.
+    /// As on the server, deleting a cardholder deletes their badges and picture (PERSONID), and
+    /// deleting a badge deletes its access-level assignments (BADGEKEY).
     /// Every change is written back to the file at once.
     /// </summary>
     internal class Store
     {
+        // Deleted with an instance of the first class: the second class's instances whose property
+        // (the third) holds its key value.
+        private static readonly string[][] Dependents =
+        {
+            new[] { "Lnl_Cardholder", "Lnl_Badge", "PERSONID" },
+            new[] { "Lnl_Cardholder", "Lnl_MultimediaObject", "PERSONID" },
+            new[] { "Lnl_Badge", "Lnl_AccessLevelAssignment", "BADGEKEY" },
+        };
+
         private string _file;
         private XDocument _document;
 
@@ -151,7 +162,8 @@ namespace System.Management
         }
 
         /// <summary>
-        /// Deletes the instance at the path Class.KEY=value (the value may be quoted).
+        /// Deletes the instance at the path Class.KEY=value (the value may be quoted), with its
+        /// dependents.
         /// </summary>
         public void Delete(ManagementPath path)
         {
@@ -160,8 +172,22 @@ namespace System.Management
             XElement instance = (cls != null && Same(Key(cls), m.Groups[2].Value)) ? Find(cls, m.Groups[3].Value) : null;
             if (instance == null)
                 throw new ManagementException("Not found");
-            instance.Remove();
+            Remove(cls, instance);
             Save();
+        }
+
+        private void Remove(XElement cls, XElement instance)
+        {
+            foreach (string[] dependent in Dependents.Where(d => Same(d[0], (string)cls.Attribute("name"))))
+            {
+                XElement dependentClass = Class(dependent[1]);
+                if (dependentClass == null)
+                    continue;
+                string keyValue = (string)instance.Attribute(Key(cls));
+                foreach (XElement i in dependentClass.Elements("instance").Where(i => (string)i.Attribute(dependent[2]) == keyValue).ToList())
+                    Remove(dependentClass, i);
+            }
+            instance.Remove();
         }
 
         private static XElement Find(XElement cls, string keyValue)
