@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using CommonWizard.ViewModel;
 using Xunit;
 
@@ -36,6 +37,47 @@ namespace Tests
             public override bool OnNavigateNext() { _log.Add(_name + ".Next"); return AllowNext; }
             public override bool OnNavigatePrevious() { _log.Add(_name + ".Previous"); return AllowPrevious; }
             public override bool OnClosing() { _log.Add(_name + ".Closing"); return AllowClosing; }
+        }
+
+        // Keeps what is posted to it until the test runs it, as a UI thread's queue would.
+        private class QueueContext : SynchronizationContext
+        {
+            public readonly Queue<(SendOrPostCallback, object)> Posted = new Queue<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) { lock (Posted) Posted.Enqueue((d, state)); }
+        }
+
+        [Fact]
+        public void APageChangedOnAnotherThreadReachesTheCommandsThroughTheNavigatorsContext()
+        {
+            var previous = SynchronizationContext.Current;
+            var context = new QueueContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                var a = new RecordingPage("A", new List<string>());
+                var navigator = new WizardNavigator(new WizardPageViewModel[] { a });
+                var threads = new List<Thread>();
+                navigator.NextCommand.CanExecuteChanged += (s, e) => threads.Add(Thread.CurrentThread);
+
+                var worker = new Thread(() => a.SetCanNavigate(false, true));
+                worker.Start();
+                worker.Join();
+                Assert.Empty(threads);
+
+                while (context.Posted.Count > 0)
+                {
+                    var (callback, state) = context.Posted.Dequeue();
+                    callback(state);
+                }
+                Assert.NotEmpty(threads);
+                Assert.All(threads, t => Assert.Same(Thread.CurrentThread, t));
+                Assert.False(navigator.NextCommand.CanExecute(null));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Threading;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 
@@ -13,6 +14,9 @@ namespace CommonWizard.ViewModel
     {
         private readonly List<WizardPageViewModel> _pages;
         private WizardPageViewModel _currentPage;
+        // The thread the navigator was created on (the UI thread, in the wizard), and its context.
+        private readonly Thread _thread = Thread.CurrentThread;
+        private readonly SynchronizationContext _context = SynchronizationContext.Current;
 
         /// <summary>
         /// Shows the first of the pages, in the order given.
@@ -114,12 +118,20 @@ namespace CommonWizard.ViewModel
 
         /// <summary>
         /// A page that changes CanNavigateNext or CanNavigatePrevious enables or disables the buttons.
+        /// A change made on another thread reaches the buttons through the navigator's context.
         /// </summary>
         private void PagePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "CanNavigateNext" || e.PropertyName == "CanNavigatePrevious")
             {
-                RefreshCommands();
+                if (_context != null && Thread.CurrentThread != _thread)
+                {
+                    _context.Post(state => RefreshCommands(), null);
+                }
+                else
+                {
+                    RefreshCommands();
+                }
             }
         }
 

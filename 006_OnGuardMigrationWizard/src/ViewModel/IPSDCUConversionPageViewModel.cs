@@ -115,7 +115,8 @@ namespace OnGuardMigrationWizard.ViewModel
                 {
                     _wizardData.Configuration.IPSDCUReportFile = value;
                 }
-                ViewReportButtonCommand.RaiseCanExecuteChanged();
+                // Set by the panels' threads: the button hears the change on the UI thread.
+                Application.Current.Dispatcher.BeginInvoke(new Action(ViewReportButtonCommand.RaiseCanExecuteChanged));
             }
         }
         #endregion
