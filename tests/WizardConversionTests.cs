@@ -24,7 +24,7 @@ namespace Tests
     /// </summary>
     public class WizardConversionTests : IDisposable
     {
-        private const string PanelInfo = "Panel FW VERSION : {0}\nbootloader version = 3\nlinuxkernel version = 12\n" +
+        private const string PanelInfo = "FW VERSION = {0}\ngoEntry FW VERSION = 2.0.7\nbootloader version = 3\nlinuxkernel version = 12\n" +
             "rootfilesystem version = 7\napplication version = 25\ngoentry version = 4\nioboard version = 2\n" +
             "emergency filesystem version = 5\ngoentry aux version = 6\nLicense present = True\n";
 

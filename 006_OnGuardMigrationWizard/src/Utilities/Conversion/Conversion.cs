@@ -779,8 +779,8 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
 
         /// <summary>
         /// Tags are matched by substring with IndexOf, so a row holding "goEntry FW VERSION" also
-        /// contains "FW VERSION"; the goEntry constant is not in the tag list and such a row is
-        /// read as the firmware version.
+        /// contains "FW VERSION"; the goEntry constant is not in the tag list, and such a row is
+        /// skipped for the firmware version.
         /// </summary>
         private const string FWVERSION = "FW VERSION";
         private const string GOENTRYFWVERSION = "goEntry FW VERSION";
@@ -909,6 +909,9 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
                                 // row is read, later rows skip that tag and fall through to
                                 // "goentry aux".
                                 if (goEntryFound && tagName == GOENTRY) continue;
+                                // The goEntry firmware version row holds "FW VERSION" too; it is
+                                // not the panel's firmware version.
+                                if (tagName == FWVERSION && rowTemp.IndexOf (GOENTRYFWVERSION) >= 0) continue;
 								// Example: "linuxkernel version = 12" becomes "linuxkernel 12"
 								// after removing "=" and "version" and collapsing whitespace, so
 								// the value is field 1.
@@ -921,10 +924,8 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
 								var parsedTagName = tagName.Replace (" ", "_");
 								cleanedString = cleanedString.Replace (tagName, parsedTagName);
 								var splittedString = cleanedString.Split(' ');
-                                // A later row with the same tag overwrites the earlier value. "FW
-                                // VERSION" splits into two words before its value, which is why
-                                // that value is read from field 3 instead of field 1.
-                                _panelInfoDictionary[tagName] = splittedString[tagName == FWVERSION ? 3 : 1].Trim();
+                                // A later row with the same tag overwrites the earlier value.
+                                _panelInfoDictionary[tagName] = splittedString[1].Trim();
                                 counter++;
                                 // Remembers that the goentry partition has been read.
                                 if (tagName == GOENTRY)
