@@ -50,6 +50,25 @@ namespace Tests
             }
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void Settings_FlagTheBadgeTypeWhenThereIsNoneToOffer(bool manager)
+        {
+            // Segment 1's only badge type is gone, or there is no manager to list badge types.
+            using (var session = new WizardSession(s => s.Root.Descendants("instance").First(i => (string)i.Attribute("NAME") == "Visitor").Remove()))
+            {
+                session.Data.Configuration.SegmentID = 1;
+                if (!manager)
+                    session.Data.OnGuardManager = null;
+                var page = new SettingsPageViewModel(session.Data);
+                page.OnEnterPage();
+                Assert.Empty(page.BadgeTypes);
+                Assert.True(page.IsSelectedBadgeTypeNotValid);
+                Assert.False(page.CanNavigateNext);
+            }
+        }
+
         [Fact]
         public void AccessLevelRules_FlagDuplicatesAndForeignSegmentsAndReuseSameNamedLevels()
         {

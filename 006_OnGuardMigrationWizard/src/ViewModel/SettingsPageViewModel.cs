@@ -5,6 +5,7 @@ namespace OnGuardMigrationWizard.ViewModel
     using OnGuardMigrationWizard.Resources;
     using OnGuardUtilities.API;
     using System.Collections.Generic;
+    using System.Linq;
     using System.ComponentModel;
     using System.Windows;
 
@@ -24,7 +25,7 @@ namespace OnGuardMigrationWizard.ViewModel
         private List<OnGuardManager.NamedItem> _segments;
         private int _selectedSegment;
 
-        private List<OnGuardManager.ListItem> _allBadgeTypes;
+        private List<OnGuardManager.ListItem> _allBadgeTypes = new List<OnGuardManager.ListItem>();
 
         private List<OnGuardManager.ListItem> _badgeTypes;
         private int _selectedBadgeType;
@@ -171,7 +172,8 @@ namespace OnGuardMigrationWizard.ViewModel
             if (this._wizardData.Configuration != null)
             {
                 this.SelectedSegment = this._wizardData.Configuration.SegmentID ?? this.Segments[0].ID;
-                this.SelectedBadgeType = this._wizardData.Configuration.BadgeTypeID ?? this.BadgeTypes[0].ID;
+                // With no badge type to offer, none is selected and the choice is flagged invalid.
+                this.SelectedBadgeType = this._wizardData.Configuration.BadgeTypeID ?? this.BadgeTypes.Select(x => x.ID).FirstOrDefault();
                 this.ImportPictures = this._wizardData.Configuration.ImportPictures ?? true;
             }
 
