@@ -5,9 +5,11 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using System.Xml.Linq;
 using CommonUtilities.PanelConfig;
 using CommonUtilities.WebService;
+using OnGuardMigrationWizard.Model;
 using PanelWebService;
 using Xunit;
 using static CommonUtilities.PanelConfig.OGTextFieldId;
@@ -74,13 +76,17 @@ namespace Tests
             Assert.Equal((int)BackgroundProcessable.ProgressCodes.ClearProgress, progress.Last());
 
             // Saved and read back as tp.data is.
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new Configuration.ConfigurationBinder() };
             MemoryStream stream = new MemoryStream();
             formatter.Serialize(stream, ws);
             stream.Position = 0;
             ws = (WSPanelConfig)formatter.Deserialize(stream);
 
             Assert.Equal((_panel.IP, "admin", "admin"), (ws.IP, ws.user, ws.pass));
+            // The saved file does not hold the password as text.
+            stream = new MemoryStream();
+            formatter.Serialize(stream, Config(password: "s3cret"));
+            Assert.DoesNotContain("s3cret", Encoding.UTF8.GetString(stream.ToArray()));
             Assert.Equal(("1.60.130", "TP0012345"), (ws.SysInfo.revision, ws.SysInfo.serialNumber));
             Assert.Equal("Warehouse", ws.AccGrpDict[3].name);
             Assert.Equal("Input Board", ws.IOBrdDict[3].device.devName);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Text;
 using CommonUtilities.AcsWebservices;
 using CommonUtilities.Interfaces;
 
@@ -23,7 +26,15 @@ namespace CommonUtilities.PanelConfig
 
         public string IP;
         public string user;
+
+        /// <summary>
+        /// Not saved as it is: the saved configuration holds it protected for the current user.
+        /// </summary>
+        [NonSerialized]
         public string pass;
+
+        [OptionalField]
+        private byte[] protectedPass;
 
         public SystemInfo SysInfo;
 
@@ -137,6 +148,18 @@ namespace CommonUtilities.PanelConfig
             }
 
             ReportProgress((int)ProgressCodes.ClearProgress, string.Empty);
+        }
+
+        [OnSerializing]
+        private void ProtectPass(StreamingContext context)
+        {
+            protectedPass = pass == null ? null : ProtectedData.Protect(Encoding.UTF8.GetBytes(pass), null, DataProtectionScope.CurrentUser);
+        }
+
+        [OnDeserialized]
+        private void UnprotectPass(StreamingContext context)
+        {
+            pass = protectedPass == null ? null : Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedPass, null, DataProtectionScope.CurrentUser));
         }
 
         /// <summary>

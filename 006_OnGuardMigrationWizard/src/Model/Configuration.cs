@@ -221,9 +221,10 @@ namespace OnGuardMigrationWizard.Model
       }
 
       /// <summary>
-      /// Restricts the types that may be created when the configuration file is read
+      /// Restricts the types that may be created when the configuration file, or the panel
+      /// configuration the login page caches, is read
       /// </summary>
-      private sealed class ConfigurationBinder : SerializationBinder
+      internal sealed class ConfigurationBinder : SerializationBinder
       {
          private static readonly string[] AllowedAssemblies = { "mscorlib", "System", "System.Core", "OnGuardUtilities", "CommonUtilities", "CommonWizard" };
 

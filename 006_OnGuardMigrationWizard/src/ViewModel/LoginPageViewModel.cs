@@ -217,7 +217,8 @@ namespace OnGuardMigrationWizard.ViewModel
             BackgroundWorker threadOwner = sender as BackgroundWorker;
 
             WSPanelConfig WSConfig = null;
-            IFormatter formatter = new BinaryFormatter();
+            // The binder limits which types the formatter may create from the cached file.
+            IFormatter formatter = new BinaryFormatter { Binder = new Model.Configuration.ConfigurationBinder() };
             bool downloadConfig = Convert.ToBoolean(e.Argument);
 
             Model.Configuration cfg;
