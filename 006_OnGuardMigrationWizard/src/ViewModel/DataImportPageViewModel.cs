@@ -139,19 +139,20 @@ namespace OnGuardMigrationWizard.ViewModel
         {
             get
             {
-                // Returns 0 until at least one cardholder has been processed in this run. This
-                // also keeps the divisions below from dividing by zero.
-                if (CurrentCardholder <= _cardholderStart)
+                // Returns 0 until at least one cardholder has been processed in this run; the
+                // count runs upward while importing and downward while deleting. This also keeps
+                // the divisions below from dividing by zero.
+                if (_deleteImportedWorker.IsBusy ? CurrentCardholder >= _cardholderStart : CurrentCardholder <= _cardholderStart)
                     return 0;
                 int processed;
                 if (!_deleteImportedWorker.IsBusy)
                 {
                     // Import estimate: seconds per processed cardholder times the cardholders
-                    // left. For example, if the run started at 0 and 20 were done in 40 s out of
-                    // 100, then 40 / 20 * 80 = 160 s.
+                    // left. For example, if the run started at 10 and 20 were done in 40 s out of
+                    // 100, then 40 / 20 * (100 - 30) = 140 s.
                     processed = CurrentCardholder - _cardholderStart;
                     return (long)((float)ElapsedTime / processed
-                        * (WizardData.OnGuardMappedCardholders.Count - processed));
+                        * (WizardData.OnGuardMappedCardholders.Count - CurrentCardholder));
                 }
                 // Delete estimate: the count runs downward from _cardholderStart. For example,
                 // start 50, now 40, 20 s elapsed gives 20 / 10 * (50 - 10) = 80 s.
@@ -349,14 +350,21 @@ namespace OnGuardMigrationWizard.ViewModel
                     SaveConfigurationAndIgnoreErrors();
             }
             // Access levels are created only when the loop reached the end of the list. A
-            // cancelled run skips this step, and the next run that finishes does it.
-            if (CurrentCardholder == WizardData.OnGuardMappedCardholders.Count)
+            // cancelled run skips this step, and the next run that finishes does it. The timer
+            // stops and the configuration is saved even when adding a level fails.
+            try
             {
-                MapAccessLevels(WizardData.OGConfig.OG_AccLevels.Values.ToList())
-                    .ForEach(x => WizardData.OnGuardManager.AddAccessLevel(x));
+                if (CurrentCardholder == WizardData.OnGuardMappedCardholders.Count)
+                {
+                    MapAccessLevels(WizardData.OGConfig.OG_AccLevels.Values.ToList())
+                        .ForEach(x => WizardData.OnGuardManager.AddAccessLevel(x));
+                }
             }
-            timer.Stop();
-            SaveConfigurationAndIgnoreErrors();
+            finally
+            {
+                timer.Stop();
+                SaveConfigurationAndIgnoreErrors();
+            }
         }
 
         private void ImportWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -623,9 +631,9 @@ namespace OnGuardMigrationWizard.ViewModel
             if ((errorCode & 0x1) > 0)
                 tooltip += (tooltip.Length > 0 ? "\r\n" : "") + StringResources.FieldMappingErrorNotUnique;
             if ((errorCode & 0x2) > 0)
-                tooltip += (tooltip.Length > 0 ? "\r\n" : "") + StringResources.FieldMappingErrorNotConvertable + "\r\n";
+                tooltip += (tooltip.Length > 0 ? "\r\n" : "") + StringResources.FieldMappingErrorNotConvertable;
             if ((errorCode & 0x4) > 0)
-                tooltip += (tooltip.Length > 0 ? "\r\n" : "") + StringResources.FieldMappingErrorLengthExceeded + "\r\n";
+                tooltip += (tooltip.Length > 0 ? "\r\n" : "") + StringResources.FieldMappingErrorLengthExceeded;
             return tooltip;
         }
 

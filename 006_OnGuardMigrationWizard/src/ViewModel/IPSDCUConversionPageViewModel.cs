@@ -238,10 +238,10 @@ namespace OnGuardMigrationWizard.ViewModel
                 }
             }
             // Iterates a copy so removing entries does not break the enumeration. An entry stays
-            // if any board of any type has its name.
+            // if an IPSDCU board has its serial number.
             foreach (var ipsdcu in collection.ToList())
             {
-                if (!IOboards.Any(x => x.Value.device.devName == ipsdcu.Name))
+                if (!IOboards.Any(x => x.Value.device.devType == IpsdcuDeviceType && x.Value.serialNumber == ipsdcu.SerialNumber))
                 {
                     collection.Remove(ipsdcu);
                 }
@@ -374,7 +374,8 @@ namespace OnGuardMigrationWizard.ViewModel
 
         /// <summary>
         /// Save failures are shown with the exception text and not rethrown, so navigation still
-        /// proceeds.
+        /// proceeds. The message is shown on the UI thread, since the conversion saves from its
+        /// own thread.
         /// </summary>
         private void SaveConfig()
         {
@@ -384,11 +385,11 @@ namespace OnGuardMigrationWizard.ViewModel
             }
             catch (Exception ex)
             {
-                MessageBox.Show(Application.Current.MainWindow,
+                Application.Current.Dispatcher.Invoke(new Action(() => MessageBox.Show(Application.Current.MainWindow,
                     StringResources.UnableToSaveConfigCache + ", error: " + ex,
                     StringResources.Warning,
                     MessageBoxButton.OK,
-                    MessageBoxImage.Warning);
+                    MessageBoxImage.Warning)));
             }
         }
 

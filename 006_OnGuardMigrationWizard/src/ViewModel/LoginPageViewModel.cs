@@ -369,9 +369,12 @@ namespace OnGuardMigrationWizard.ViewModel
                         // connect to OG to make sure the branch is right
                         try
                         {
-                            RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                            rk = rk.OpenSubKey("SOFTWARE\\Elrevex\\Onguard");
-                            string elrevexVersion = rk.GetValue("BranchCompatibility").ToString();
+                            string elrevexVersion;
+                            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+                            using (RegistryKey rk = baseKey.OpenSubKey("SOFTWARE\\Elrevex\\Onguard"))
+                            {
+                                elrevexVersion = rk.GetValue("BranchCompatibility").ToString();
+                            }
                             if (!OGPanels.SetOGBranch(elrevexVersion))
                             {
                                 e.Result = OnGuardMigrationWizard.Resources.StringResources.DLErr_OnGuardBranchUnsupported;
