@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 
@@ -32,10 +33,17 @@ namespace OnGuardUtilities.API
         {
             foreach(var name in names)
             {
-                // A value that does not implement IComparable becomes null here, just as a null
-                // field value does.
-                var v1 = o1.GetType().GetField(name).GetValue(o1) as IComparable;
-                var v2 = o2.GetType().GetField(name).GetValue(o2) as IComparable;
+                var f1 = o1.GetType().GetField(name).GetValue(o1);
+                var f2 = o2.GetType().GetField(name).GetValue(o2);
+                // Arrays (the picture, the access levels) are compared element by element.
+                if (f1 is Array || f2 is Array)
+                {
+                    if (!StructuralComparisons.StructuralEqualityComparer.Equals(f1, f2))
+                        return "Parameter '" + name + "' is different";
+                    continue;
+                }
+                var v1 = f1 as IComparable;
+                var v2 = f2 as IComparable;
 
                 // Two nulls count as equal. A null on only one side counts as a difference.
                 if ((v1 == null && v2 != null) || (v1 != null && v2 == null) || (v1 != null && v1.CompareTo(v2) != 0))
@@ -59,7 +67,8 @@ namespace OnGuardUtilities.API
             // -1 is passed on as the segment ID when the system reports no segments.
             int defaultSegmentID = -1;
             var segments = GetSegmentsTest();
-            if (segments.Count > 0)
+            // A failed fetch has been reported and gives null; the run goes on as with no segments.
+            if (segments != null && segments.Count > 0)
             {
                 // The first segment with a non-negative ID is used for every added item. This
                 // lookup only happens when the segment list is not empty.
@@ -75,7 +84,7 @@ namespace OnGuardUtilities.API
 
             // Every badge added later uses badge type 1, so the run stops here if that type is
             // missing.
-            var employeeBadgeType = badgeTypes.Find(x => x.id == 1);
+            var employeeBadgeType = badgeTypes == null ? null : badgeTypes.Find(x => x.id == 1);
             if(employeeBadgeType == null)
                 throw new Exception("Could not find 'Employee' badge type!");
 
@@ -504,7 +513,7 @@ namespace OnGuardUtilities.API
             TestPerson person = null;
             _api.GetPersons((pid, fn, mn, ln, ssno, addr, city, state, zip, ph, oph, bd, em, tid, dpid, diid, lid, bid, flr, ext, pic) =>
             {
-                person = new TestPerson(id, fn, mn, ln, ssno, addr, city, state, zip, ph, oph, bd, em, tid, dpid, diid, lid, bid, flr, ext, pic);
+                person = new TestPerson(pid, fn, mn, ln, ssno, addr, city, state, zip, ph, oph, bd, em, tid, dpid, diid, lid, bid, flr, ext, pic);
             }, true, id);
             return person;
         }
