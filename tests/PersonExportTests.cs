@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using CommonUtilities.AcsWebservices;
+using CommonUtilities.Interfaces;
+using CommonUtilities.WebService;
 using TruPortalPersonExport;
 using Xunit;
 
@@ -42,7 +46,7 @@ namespace Tests
             using (var panel = new PanelStandIn())
             {
                 // The sample panel has 3 persons, 3 access levels and 4-digit PINs.
-                string output = Run(Args(panel, PanelStandIn.Pass, "--persons", "6", "--almin", "2", "--almax", "4", "--out", file));
+                string output = Run(Args(panel, PanelStandIn.Pass, "--persons", "6", "--bmin", "2", "--bmax", "2", "--almin", "2", "--almax", "4", "--out", file));
                 Assert.DoesNotContain("invalid", output);
                 Assert.DoesNotContain("failed", output);
 
@@ -60,11 +64,55 @@ namespace Tests
                 List<TruPortalPerson> added = persons.Skip(3).ToList();
                 Assert.All(added, p => Assert.StartsWith("T", p.LastName));
                 Assert.All(added, p => Assert.Equal(2, p.Custom.Count));
-                // The card pool holds one card a person.
-                Assert.All(added, p => Assert.Single(p.Badges));
+                // The card pool holds enough cards for every badge the new persons may get.
+                Assert.All(added, p => Assert.Equal(2, p.Badges.Count));
                 Assert.All(added, p => Assert.InRange(p.Badges[0].AccessLevels.Count, 2, 4));
                 Assert.All(added, p => Assert.Matches("^[0-9]{4}$", p.Badges[0].PIN));
-                Assert.Equal(6, client.GetCards(PanelStandIn.User, PanelStandIn.Pass, 256, 0).Length);
+                Assert.Equal(9, client.GetCards(PanelStandIn.User, PanelStandIn.Pass, 256, 0).Length);
+            }
+        }
+
+        /// <summary>
+        /// The panel stand-in's client, except that the panel rejects the second person added.
+        /// </summary>
+        private class RejectingPanel : RealProxy
+        {
+            private readonly IWebService _client = new ElrevexClientWrapper();
+            private int _added;
+
+            public RejectingPanel() : base(typeof(IWebService)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "AddUser" && ++_added == 2)
+                    return new ReturnMessage(new Result(), null, 0, call.LogicalCallContext, call);
+                object[] args = call.Args;
+                return new ReturnMessage(call.MethodBase.Invoke(_client, args), args, args.Length, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void RejectedPerson_FailsTheRunWithoutExport()
+        {
+            string file = Path.GetTempFileName();
+            File.Delete(file);
+            FieldInfo service = typeof(TruPortalPerson).Assembly.GetType("TruPortalPersonExport.Program").GetField("_service", BindingFlags.NonPublic | BindingFlags.Static);
+            object client = service.GetValue(null);
+            using (var panel = new PanelStandIn())
+            {
+                service.SetValue(null, new RejectingPanel().GetTransparentProxy());
+                string output;
+                try
+                {
+                    output = Run(Args(panel, PanelStandIn.Pass, "--persons", "5", "--out", file));
+                }
+                finally
+                {
+                    service.SetValue(null, client);
+                }
+                Assert.Contains("Adding person(s) failed.", output);
+                Assert.False(File.Exists(file));
             }
         }
 
@@ -167,21 +215,21 @@ namespace Tests
         {
             TruPortalPerson.UserDefinedFields = new[]
             {
+                new UserDefinedField { id = 9, enabled = 0 },
                 new UserDefinedField { id = 5, enabled = 1, displayOrder = 2 },
                 new UserDefinedField { id = 6, enabled = 1, displayOrder = 1 },
-                new UserDefinedField { id = 9, enabled = 0 },
             };
             TruPortalPerson person = SamplePerson();
             person.Custom[1] = "1001";
 
-            // Custom values go to the fields in their order; a disabled field goes without data.
+            // Custom values, in display order, go to their fields; a disabled field goes without data.
             User user = person.ToWebServiceUser();
-            Assert.Equal(new[] { 5, 6, 9 }, user.person.customFields.Select(f => f.userDefinedFieldId));
-            Assert.Equal(new[] { "Sales", "1001", null }, user.person.customFields.Select(f => f.data));
+            Assert.Equal(new[] { 9, 5, 6 }, user.person.customFields.Select(f => f.userDefinedFieldId));
+            Assert.Equal(new[] { null, "1001", "Sales" }, user.person.customFields.Select(f => f.data));
 
             // Read back, values are placed by display order and disabled fields are left out.
             var back = new TruPortalPerson(user);
-            Assert.Equal(new[] { "1001", "Sales" }, back.Custom);
+            Assert.Equal(person.Custom, back.Custom);
             Assert.Equal("Berg", back.LastName);
 
             TruPortalBadge badge = person.Badges[0];

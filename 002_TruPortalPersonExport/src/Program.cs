@@ -380,8 +380,10 @@ namespace TruPortalPersonExport
                 }
             }
 
-            // The card pool holds one card per person.
-            while (existingCards.Count < (existingPersons.Count + numOfPersons))
+            // The card pool holds the cards already on the panel and the most cards the new
+            // persons may get.
+            int cardPoolSize = existingCards.Count + numOfPersons * maxBadgesPerPerson;
+            while (existingCards.Count < cardPoolSize)
             {
                 existingCards.Add(_random.Next());
             }
@@ -488,11 +490,11 @@ namespace TruPortalPersonExport
                             person.Badges.Add(badge);
                         }
                     }
-                }
 
-                // Persons the panel rejected are still added here, with no ID, so Main's count
-                // check after AddPersons cannot detect a failed AddUser.
-                existingPersons.Add(person);
+                    // Only persons the panel accepted are added, so Main's count check after
+                    // AddPersons detects a failed AddUser.
+                    existingPersons.Add(person);
+                }
             }
 
             if (numOfPersons > 0)

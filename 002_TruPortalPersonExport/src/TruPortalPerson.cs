@@ -200,9 +200,10 @@ namespace TruPortalPersonExport
         public List<TruPortalBadge> Badges { get; set; }
 
         /// <summary>
-        /// Field slots follow the order of UserDefinedFields, while Custom is indexed in the same
-        /// way. Enabled fields need a Custom entry at that index, or the lookup throws. Disabled
-        /// fields are sent with no data.
+        /// Field slots follow the order of UserDefinedFields, while Custom holds the enabled
+        /// fields' values in display order, as the User constructor fills it. An enabled field
+        /// takes the Custom entry of its place among them, which must exist, or the lookup throws.
+        /// Disabled fields are sent with no data.
         /// </summary>
         public User ToWebServiceUser()
         {
@@ -220,7 +221,7 @@ namespace TruPortalPersonExport
                 user.person.customFields[i].userDefinedFieldId = f.id;
                 if (f.enabled > 0)
                 {
-                    user.person.customFields[i].data = Custom[i];
+                    user.person.customFields[i].data = Custom[UserDefinedFields.Count(x => x.enabled > 0 && x.displayOrder < f.displayOrder)];
                 }
             }
 
