@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 003_OnGuardCardholderExport run through its Main on a copy of the seed store.
+    /// OnGuardCardholderExport run through its Main on a copy of the seed store.
     /// </summary>
     [Collection("wmi")]
     public class CardholderExportTests

@@ -12,8 +12,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 004_OnGuardMigrationTest run through its Main on exports written by 002's and 003's classes
-    /// and a configuration saved by the wizard's Configuration. Mono reads HOME once per process, so
+    /// OnGuardMigrationTest run through its Main on exports written by TruPortalPersonExport's and
+    /// OnGuardCardholderExport's classes and a configuration saved by the wizard's Configuration. Mono reads HOME once per process, so
     /// the real configuration file is kept aside and put back; the "config" collection keeps every
     /// test that touches that file apart.
     /// </summary>

@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 002_TruPortalPersonExport run through its Main against the panel stand-in, and its person
+    /// TruPortalPersonExport run through its Main against the panel stand-in, and its person
     /// and badge classes. Its Program keeps static state, so these tests share one collection.
     /// </summary>
     [Collection("TruPortalPersonExport")]
