@@ -58,19 +58,18 @@ namespace OnGuardUtilities.API
             // here. If any class is absent from the namespace, construction fails now rather than
             // at first use.
             try {
-                string x;
-                x = _segmentMC.ClassPath.ToString();
-                x = _badgeTypeMC.ClassPath.ToString();
-                x = _accessLevelMC.ClassPath.ToString();
-                x = _titleMC.ClassPath.ToString();
-                x = _departmentMC.ClassPath.ToString();
-                x = _divisionMC.ClassPath.ToString();
-                x = _locationMC.ClassPath.ToString();
-                x = _buildingMC.ClassPath.ToString();
-                x = _badgeMC.ClassPath.ToString();
-                x = _personMC.ClassPath.ToString();
-                x = _pictureMC.ClassPath.ToString();
-                x = _accessLevelAssignmentMC.ClassPath.ToString();
+                _segmentMC.ClassPath.ToString();
+                _badgeTypeMC.ClassPath.ToString();
+                _accessLevelMC.ClassPath.ToString();
+                _titleMC.ClassPath.ToString();
+                _departmentMC.ClassPath.ToString();
+                _divisionMC.ClassPath.ToString();
+                _locationMC.ClassPath.ToString();
+                _buildingMC.ClassPath.ToString();
+                _badgeMC.ClassPath.ToString();
+                _personMC.ClassPath.ToString();
+                _pictureMC.ClassPath.ToString();
+                _accessLevelAssignmentMC.ClassPath.ToString();
             } catch {
                 throw new OnGuardAPIException("Unable to access to all objects!");
             }
