@@ -127,8 +127,8 @@ namespace OnGuardUtilities.API
             string pattern = "." + idField + "=\"";
             string text = Convert.ToString(path);
             int startPos = text.IndexOf(pattern) + pattern.Length;
-            int endPos = text.IndexOf("\"", startPos) - startPos;
-            return (T)(Convert.ChangeType(text.Substring(startPos, endPos), typeof(T)));
+            int length = text.IndexOf("\"", startPos) - startPos;
+            return (T)(Convert.ChangeType(text.Substring(startPos, length), typeof(T)));
         }
 
         /// <summary>
