@@ -196,11 +196,11 @@ namespace OnGuardUtilities.API
         // Generic function for Lnl_BadgeType, Lnl_AccessLevel, Lnl_Title, Lnl_Department, Lnl_Division, Lnl_Location, Lnl_Building, etc.
         private static int AddListItem(ManagementClass mc, int segmentID, string name, int maxNameLength)
         {
-            ManagementObject accessLevel = NewInstance(mc);
-            accessLevel["SEGMENTID"] = segmentID;
-            accessLevel["NAME"] = ValidateString(name, maxNameLength);
+            ManagementObject item = NewInstance(mc);
+            item["SEGMENTID"] = segmentID;
+            item["NAME"] = ValidateString(name, maxNameLength);
             try {
-                return GetID<int>(accessLevel.Put()); // _ID
+                return GetID<int>(item.Put()); // _ID
             } catch (ManagementException ex) {
                 throw new OnGuardAPIException(ex.Message);
             }
