@@ -145,7 +145,7 @@ namespace OnGuardUtilities.API
         /// <summary>
         /// Truncates to the column limit instead of rejecting the value. str must not be null.
         /// </summary>
-        private static string ValidateString(string str, int length)
+        private static string TruncateString(string str, int length)
         {
             return str.Length > length ? str.Substring(0, length) : str;
         }
@@ -198,7 +198,7 @@ namespace OnGuardUtilities.API
         {
             ManagementObject item = NewInstance(mc);
             item["SEGMENTID"] = segmentID;
-            item["NAME"] = ValidateString(name, maxNameLength);
+            item["NAME"] = TruncateString(name, maxNameLength);
             try {
                 return GetID<int>(item.Put()); // _ID
             } catch (ManagementException ex) {
@@ -452,37 +452,37 @@ namespace OnGuardUtilities.API
         {
             ManagementObject person = NewInstance(_personMC);
             if (firstName != null)
-                person["FIRSTNAME"] = ValidateString(firstName, 64);
+                person["FIRSTNAME"] = TruncateString(firstName, 64);
             if (midName != null)
-                person["MIDNAME"] = ValidateString(midName, 32);
+                person["MIDNAME"] = TruncateString(midName, 32);
             // The last name is the only required field. Every other field is left unset when it is
             // null, or when its ID is 0 or less.
             if (lastName == null || lastName.Length == 0)
                 throw new ArgumentException("Last name is empty!", "lastName");
-            person["LASTNAME"] = ValidateString(lastName,  64);
+            person["LASTNAME"] = TruncateString(lastName,  64);
             // Only set when the caller supplies a value; it matters on systems where cardholders
             // are segmented.
             if (segmentID != null)
                 person["PRIMARYSEGMENTID"] = segmentID.Value;
             if (ssno != null)
-                person["SSNO"] = ValidateString(ssno, 13);
+                person["SSNO"] = TruncateString(ssno, 13);
             if (address != null)
-                person["ADDR1"] = ValidateString(address, 80);
+                person["ADDR1"] = TruncateString(address, 80);
             if (city != null)
-                person["CITY"] = ValidateString(city, 40);
+                person["CITY"] = TruncateString(city, 40);
             if (state != null)
-                person["STATE"] = ValidateString(state, 32);
+                person["STATE"] = TruncateString(state, 32);
             if (zip != null)
-                person["ZIP"] = ValidateString(zip, 15);
+                person["ZIP"] = TruncateString(zip, 15);
             if (phone != null)
-                person["PHONE"] = ValidateString(phone, 15);
+                person["PHONE"] = TruncateString(phone, 15);
             if (officePhone != null)
-                person["OPHONE"] = ValidateString(officePhone, 15);
+                person["OPHONE"] = TruncateString(officePhone, 15);
             // DateTime.MinValue means no birth date, so that value is never stored.
             if (birthDate != new System.DateTime())
                 person["BDATE"] = ManagementDateTimeConverter.ToDmtfDateTime(birthDate);
             if (email != null)
-                person["EMAIL"] = ValidateString(email, 80);
+                person["EMAIL"] = TruncateString(email, 80);
             if (titleID > 0)
                 person["TITLE"] = titleID;
             if (departmentID > 0)
@@ -494,9 +494,9 @@ namespace OnGuardUtilities.API
             if (buildingID > 0)
                 person["BUILDING"] = buildingID;
             if (floor != null)
-                person["FLOOR"] = ValidateString(floor, 8);
+                person["FLOOR"] = TruncateString(floor, 8);
             if (extension != null)
-                person["EXT"] = ValidateString(extension, 8);
+                person["EXT"] = TruncateString(extension, 8);
             int personID = 0;
             // The cardholder must be saved first, because its new ID is the key the picture record
             // links to.
