@@ -164,13 +164,13 @@ namespace OnGuardUtilities.API
             // IOnGuardAPI.GetDivisions.
             callback((id, segmentID, name) =>
             {
-                NamedItem al = Segments.Find(x => x.ID == segmentID);
+                NamedItem itemSegment = Segments.Find(x => x.ID == segmentID);
 
                 // Items whose segment is unknown are dropped, unless no segments exist at all;
                 // then every item is kept with a null segment.
-                if(al != null || Segments.Count == 0)
+                if(itemSegment != null || Segments.Count == 0)
                 {
-                    listItems.Add(new ListItem(id, al, name));
+                    listItems.Add(new ListItem(id, itemSegment, name));
                 }
             }, (segment == null ? -2 : segment.ID));
 
