@@ -336,15 +336,15 @@ namespace OnGuardUtilities.API
                 phone, officePhone, birthDate, email, title, department, division, location, building, floor,
                 extension, picture) =>
                 {
-                    string t = GetName<ListItem>(Titles, title);
-                    string d = GetName<ListItem>(Departments, department);
-                    string v = GetName<ListItem>(Divisions, division);
-                    string l = GetName<ListItem>(Locations, location);
-                    string b = GetName<ListItem>(Buildings, building);
+                    string titleName = GetName<ListItem>(Titles, title);
+                    string departmentName = GetName<ListItem>(Departments, department);
+                    string divisionName = GetName<ListItem>(Divisions, division);
+                    string locationName = GetName<ListItem>(Locations, location);
+                    string buildingName = GetName<ListItem>(Buildings, building);
 
 
                     callback(personID, firstName, midName, lastName, ssno, address, city, state, zip,
-                    phone, officePhone, birthDate, email, t, d, v, l, b, floor,
+                    phone, officePhone, birthDate, email, titleName, departmentName, divisionName, locationName, buildingName, floor,
                     extension, picture);
                 }, withPicture, id);
         }
