@@ -358,11 +358,11 @@ namespace OnGuardUtilities.API
             string title, string department, string division, string location, string building, string floor,
             string extension, byte[] picture)
         {
-            ListItem t = AddTitle(title);
-            ListItem d = AddDepartment(department);
-            ListItem div = AddDivision(division);
-            ListItem l = AddLocation(location);
-            ListItem b = AddBuilding(building);
+            ListItem titleItem = AddTitle(title);
+            ListItem departmentItem = AddDepartment(department);
+            ListItem divisionItem = AddDivision(division);
+            ListItem locationItem = AddLocation(location);
+            ListItem buildingItem = AddBuilding(building);
 
             int? segment = null;
             // The segment is only sent when the target segments persons and a segment is selected;
@@ -373,8 +373,8 @@ namespace OnGuardUtilities.API
             }
 
             return API.AddPerson(firstName, midName, lastName, segment, ssno, address, city, state, zip, phone, officePhone, birthDate,
-                email, (t == null ? 0 : t.ID), (d == null ? 0 : d.ID), (div == null ? 0 : div.ID), 
-                (l == null ? 0 : l.ID), (b == null ? 0 : b.ID), floor, extension, picture);
+                email, (titleItem == null ? 0 : titleItem.ID), (departmentItem == null ? 0 : departmentItem.ID), (divisionItem == null ? 0 : divisionItem.ID), 
+                (locationItem == null ? 0 : locationItem.ID), (buildingItem == null ? 0 : buildingItem.ID), floor, extension, picture);
         }
         #endregion #PERSONS
         #region BADGES
