@@ -103,26 +103,26 @@ namespace OnGuardCardholderExport
                 }
 
                 // self-testing the output file by reading it back and compare with the current list.
-                List<OnGuardCardholder> cards2 = new List<OnGuardCardholder>();
-                XmlSerializer serializer2 = new XmlSerializer(typeof(List<OnGuardCardholder>));
-                using (TextReader writer2 = new StreamReader(_outputFile))
+                List<OnGuardCardholder> readCardholders = new List<OnGuardCardholder>();
+                XmlSerializer deserializer = new XmlSerializer(typeof(List<OnGuardCardholder>));
+                using (TextReader reader = new StreamReader(_outputFile))
                 {
-                    cards2 = (List<OnGuardCardholder>)serializer2.Deserialize(writer2);
+                    readCardholders = (List<OnGuardCardholder>)deserializer.Deserialize(reader);
                 }
                 // A count mismatch ends the run before any per-person check.
-                if (cardholders.Count != cards2.Count)
+                if (cardholders.Count != readCardholders.Count)
                 {
                     Console.WriteLine("Failed to export!");
                     return;
                 }
 
-                foreach (OnGuardCardholder cardholder in cards2)
+                foreach (OnGuardCardholder cardholder in readCardholders)
                 {
-                    OnGuardCardholder card2 = cardholders.Find(x => x.ID == cardholder.ID);
+                    OnGuardCardholder existingCardholder = cardholders.Find(x => x.ID == cardholder.ID);
                     // Each mismatch is reported but does not stop the check; string fields read
                     // back empty where the downloaded value was null, so such persons are
                     // reported.
-                    if (null == card2 || !cardholder.Equals(card2))
+                    if (null == existingCardholder || !cardholder.Equals(existingCardholder))
                     {
                         Console.WriteLine("Exported cardholder " + cardholder.ID + " is invalid!");
                     }
