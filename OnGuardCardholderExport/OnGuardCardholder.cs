@@ -84,8 +84,8 @@ namespace OnGuardCardholderExport
             // counts, duplicate IDs could hide a missing badge.
             foreach (var badge in Badges)
             {
-                var obj2 = obj.Badges.Find(x => x.ID == badge.ID);
-                if (obj2 == null || !badge.Equals(obj2))
+                var otherBadge = obj.Badges.Find(x => x.ID == badge.ID);
+                if (otherBadge == null || !badge.Equals(otherBadge))
                 {
                     return false;
                 }
@@ -120,10 +120,10 @@ namespace OnGuardCardholderExport
                 Phone = reader.ReadElementString("Phone") ?? "";
                 OfficePhone = reader.ReadElementString("OfficePhone") ?? "";
 
-                var tmpStr = reader.ReadElementString("BirthDate") ?? "";
+                var birthDate = reader.ReadElementString("BirthDate") ?? "";
                 // Empty means default(DateTime), as written by WriteXml; dates keep only whole
                 // seconds.
-                this.BirthDate = tmpStr == "" ? default(DateTime) : DateTime.ParseExact(tmpStr, "yyyy-MM-dd HH:mm:ss", null);
+                this.BirthDate = birthDate == "" ? default(DateTime) : DateTime.ParseExact(birthDate, "yyyy-MM-dd HH:mm:ss", null);
                 Email = reader.ReadElementString("Email") ?? "";
                 Title = reader.ReadElementString("Title") ?? "";
                 Department = reader.ReadElementString("Department") ?? "";
@@ -136,11 +136,11 @@ namespace OnGuardCardholderExport
                 reader.ReadStartElement("Badges");
                 // Each badge is read by its own serializer, which consumes one OnGuardBadge
                 // element and calls its ReadXml.
-                XmlSerializer serailizer = new XmlSerializer(typeof(OnGuardBadge));
+                XmlSerializer serializer = new XmlSerializer(typeof(OnGuardBadge));
                 OnGuardBadge badge;
                 // The loop keeps calling Deserialize until it returns null; each badge read is
                 // linked back to this cardholder.
-                while ((badge = (OnGuardBadge)serailizer.Deserialize(reader)) != null)
+                while ((badge = (OnGuardBadge)serializer.Deserialize(reader)) != null)
                 {
                     badge.Cardholder = this;
                     this.Badges.Add(badge);
