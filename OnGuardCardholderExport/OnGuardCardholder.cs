@@ -69,7 +69,7 @@ namespace OnGuardCardholderExport
             if (!ID.Equals(obj.ID) || !FirstName.Equals(obj.FirstName) || !MiddleName.Equals(obj.MiddleName) || !LastName.Equals(obj.LastName) || !SSNO.Equals(obj.SSNO) || !Address.Equals(obj.Address) || 
                 !State.Equals(obj.State) || 
                 !Phone.Equals(obj.Phone) || !OfficePhone.Equals(obj.OfficePhone) || BirthDate != obj.BirthDate || !Email.Equals(obj.Email) || !Title.Equals(obj.Title) || !Department.Equals(obj.Department) ||
-                !Division.Equals(obj.Division) || !Location.Equals(obj.Location) || !Location.Equals(obj.Location) ||
+                !Division.Equals(obj.Division) || !Location.Equals(obj.Location) ||
                 !Building.Equals(obj.Building) || !Floor.Equals(obj.Floor) || !Extension.Equals(obj.Extension))
             {
                 return false;
