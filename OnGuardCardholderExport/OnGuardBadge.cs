@@ -113,13 +113,13 @@ namespace OnGuardCardholderExport
                 Embossed = int.Parse(reader.ReadElementString("Embossed"));
                 UseExtendedTimes = bool.Parse(reader.ReadElementString("UseExtendedTimes"));
                 APBExempt = bool.Parse(reader.ReadElementString("APBExempt"));
-                var tmpStr = reader.ReadElementString("ActiveFrom");
+                var date = reader.ReadElementString("ActiveFrom");
                 // An empty element stands for default(DateTime), mirroring WriteXml; the format
                 // has no fractional seconds, so sub-second parts do not survive and Equals then
                 // fails.
-                this.ActiveFrom = tmpStr == "" ? default(DateTime) : DateTime.ParseExact(tmpStr, "yyyy-MM-dd HH:mm:ss", null);
-                tmpStr = reader.ReadElementString("ActiveTo");
-                this.ActiveTo = tmpStr == "" ? default(DateTime) : DateTime.ParseExact(tmpStr, "yyyy-MM-dd HH:mm:ss", null);
+                this.ActiveFrom = date == "" ? default(DateTime) : DateTime.ParseExact(date, "yyyy-MM-dd HH:mm:ss", null);
+                date = reader.ReadElementString("ActiveTo");
+                this.ActiveTo = date == "" ? default(DateTime) : DateTime.ParseExact(date, "yyyy-MM-dd HH:mm:ss", null);
                 UseLimit = int.Parse(reader.ReadElementString("UseLimit"));
 
                 reader.ReadStartElement("AccessLevels");
