@@ -59,11 +59,11 @@ namespace TruPortalPersonExport
                 };
             foreach (var id in ids.Where(x => x > 0))
             {
-                var il = availableAccessLevels.Find(x => x.id == id);
-                if (il != null)
+                var accessLevel = availableAccessLevels.Find(x => x.id == id);
+                if (accessLevel != null)
                 {
                     // Add throws if two of the eight group slots hold the same id.
-                    AccessLevels.Add(il.id, il.name);
+                    AccessLevels.Add(accessLevel.id, accessLevel.name);
                 }
             }
         }
@@ -125,10 +125,10 @@ namespace TruPortalPersonExport
                 IssueCode = int.Parse(reader.ReadElementString("IssueCode"));
                 UseExtendedTimes = bool.Parse(reader.ReadElementString("UseExtendedTimes"));
                 APBExempt = bool.Parse(reader.ReadElementString("APBExempt"));
-                var d = reader.ReadElementString("ActiveFrom");
-                ActiveFrom = d.Length > 0 ? DateTime.ParseExact(d, _dateFormat, null) : new DateTime();
-                d = reader.ReadElementString("ActiveTo");
-                ActiveTo = d.Length > 0 ? DateTime.ParseExact(d, _dateFormat, null) : new DateTime();
+                var date = reader.ReadElementString("ActiveFrom");
+                ActiveFrom = date.Length > 0 ? DateTime.ParseExact(date, _dateFormat, null) : new DateTime();
+                date = reader.ReadElementString("ActiveTo");
+                ActiveTo = date.Length > 0 ? DateTime.ParseExact(date, _dateFormat, null) : new DateTime();
 
                 isEmptyElement = reader.IsEmptyElement;
                 reader.ReadStartElement("AccessLevels");
