@@ -75,7 +75,7 @@ namespace TruPortalPersonExport
         public bool Equals(TruPortalBadge obj)
         {
             if (!(ID.Equals(obj.ID) && CredentialID == obj.CredentialID && PIN.Equals(obj.PIN) &&
-                  IssueCode == obj.IssueCode && IssueCode == obj.IssueCode && UseExtendedTimes == obj.UseExtendedTimes &&
+                  IssueCode == obj.IssueCode && UseExtendedTimes == obj.UseExtendedTimes &&
                   APBExempt == obj.APBExempt && ActiveFrom == obj.ActiveFrom && ActiveTo == obj.ActiveTo))
             {
                 return false;
