@@ -216,12 +216,12 @@ namespace TruPortalPersonExport
             user.person.customFields = new CustomField[UserDefinedFields.Length];
             for (int i = 0; i < UserDefinedFields.Length; i++)
             {
-                var f = UserDefinedFields[i];
+                var field = UserDefinedFields[i];
                 user.person.customFields[i] = new CustomField();
-                user.person.customFields[i].userDefinedFieldId = f.id;
-                if (f.enabled > 0)
+                user.person.customFields[i].userDefinedFieldId = field.id;
+                if (field.enabled > 0)
                 {
-                    user.person.customFields[i].data = Custom[UserDefinedFields.Count(x => x.enabled > 0 && x.displayOrder < f.displayOrder)];
+                    user.person.customFields[i].data = Custom[UserDefinedFields.Count(x => x.enabled > 0 && x.displayOrder < field.displayOrder)];
                 }
             }
 
