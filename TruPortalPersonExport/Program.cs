@@ -408,13 +408,9 @@ namespace TruPortalPersonExport
                 }
             }
 
-            foreach (var i in existingCards)
+            foreach (var card in existingCards)
             {
-                // Random.Next() never goes above Int32.MaxValue, so narrowing to int keeps pool
-                // cards intact. An existing CredentialID above that range has already been removed
-                // from the set and never reaches this cast.
-                int o = (int)i;
-                cards.AddLast(o);
+                cards.AddLast(card);
             }
 
             foreach (int p in existingPins)
