@@ -563,14 +563,14 @@ namespace TruPortalPersonExport
         private static bool OpenWebService(Panel currentPanel, IWebService serviceClient)
         {
             bool success = false;
-            bool webServicesOpen;
+            bool isSSL;
             string firmwareVersion = string.Empty;
 
-            // webServicesOpen is read as the SSL flag. The HTTPS or HTTP status follows from it.
-            if (serviceClient.IsWebServiceAvailable(currentPanel.SelectedIPAddress, out firmwareVersion, true, out webServicesOpen))
+            // The HTTPS or HTTP status follows from isSSL.
+            if (serviceClient.IsWebServiceAvailable(currentPanel.SelectedIPAddress, out firmwareVersion, true, out isSSL))
             {
                 success = true;
-                currentPanel.IsSSLEnabled = webServicesOpen;
+                currentPanel.IsSSLEnabled = isSSL;
 
                 if (currentPanel.IsSSLEnabled)
                 {
