@@ -439,10 +439,10 @@ namespace TruPortalPersonExport
                     }
                 }
 
-                Result ar = _service.AddUser(_panelUsername, _panelPassword, person.ToWebServiceUser());
-                if (ar.id > 0)
+                Result result = _service.AddUser(_panelUsername, _panelPassword, person.ToWebServiceUser());
+                if (result.id > 0)
                 {
-                    person.ID = ar.id;
+                    person.ID = result.id;
 
                     Int32 numOfBadges = _random.Next(minBadgesPerPerson, maxBadgesPerPerson + 1);
                     // A person can get fewer badges than numOfBadges when the card or PIN pool
