@@ -456,8 +456,8 @@ namespace TruPortalPersonExport
                         badge.PIN = pins.First.Value.ToString().PadLeft(pinLength, '0');
                         badge.Person = person;
                         badge.IssueCode = _random.Next(0, 5);
-                        badge.UseExtendedTimes = (_random.Next(0, 2) > 0 ? true : false);
-                        badge.APBExempt = (_random.Next(0, 2) > 0 ? true : false);
+                        badge.UseExtendedTimes = _random.Next(0, 2) > 0;
+                        badge.APBExempt = _random.Next(0, 2) > 0;
 
                         // The date chain starts at the default DateTime. RandomDate replaces it
                         // with 2010-01-01 and moves forward, so ActiveTo always falls after
