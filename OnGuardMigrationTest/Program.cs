@@ -293,7 +293,7 @@ namespace OnGuardMigrationTest
                     {
                         // A rule value of -1 means the level must not be carried over, so it
                         // passes only when its name is absent on the OnGuard badge.
-                        case -1:
+                        case OnGuardMigrationWizard.Model.MapSettings.DoNotMapID:
                             if (ogBadge.AccessLevels.ContainsValue(pair.Value))
                             {
                                 ValidateMessage(false, string.Format("Access level <{0}> should not be mapped", pair.Value),2);
@@ -305,7 +305,7 @@ namespace OnGuardMigrationTest
                             break;
                         // A rule value of -2 means the level was created under the same name, so
                         // it is looked up by name and counted as expected.
-                        case -2:
+                        case OnGuardMigrationWizard.Model.MapSettings.CreateNewID:
                             size++;
                             if (!ogBadge.AccessLevels.ContainsValue(pair.Value))
                             {
