@@ -27,7 +27,7 @@ namespace OnGuardMigrationTest
             {
                 // Opening the results file without append truncates it, so the per-line appends in
                 // OutputMessage start from an empty file on every run.
-                using (StreamWriter writer = new StreamWriter((_outputFile)))
+                using (StreamWriter writer = new StreamWriter(_outputFile))
                 {
                 }
             }
