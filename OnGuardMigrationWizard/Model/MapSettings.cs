@@ -31,7 +31,7 @@ namespace OnGuardMigrationWizard.Model
          for (TruPortalField.FieldType field = TruPortalField.FieldType.UserDefined1; field <= TruPortalField.FieldType.UserDefined10; field++) {
             // UserDefined fields map to text field IDs offset by 11, so UserDefined1 (0) gives
             // text field 11 and UserDefined10 (9) gives 20. This must match GetTextFieldID.
-            string value = panelConfig.GetFieldName((OGTextFieldId)((int)field) + 11);
+            string value = panelConfig.GetFieldName(OGTextFieldId.kUserDefined1 + (int)field);
             if (value != null && value.Length > 0) {
                // Only user defined fields that have a name are in the source data so others are not interesting
                available.Add(new TruPortalField(field, panelConfig));
@@ -121,7 +121,7 @@ namespace OnGuardMigrationWizard.Model
          case FieldType.UserDefined8:
          case FieldType.UserDefined9:
          case FieldType.UserDefined10:
-            return (OGTextFieldId)((int)type) + 11;
+            return OGTextFieldId.kUserDefined1 + (int)type;
          default:
             // Only UserDefined1 to UserDefined10 have a text field.
             throw new ArgumentException("Invalid field type '" + type + "'", "type");
