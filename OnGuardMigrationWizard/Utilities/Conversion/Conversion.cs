@@ -410,9 +410,9 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
                     // The first block always keeps NEW, even when it already holds the whole file.
                     // A file of 10000 bytes or less therefore never reaches COMPLETED in that
                     // first pass.
-                    uploadState = (UploadState)((offset == 0)
+                    uploadState = (offset == 0)
                                       ? uploadState
-                                      : (offset + read < fileSize ? UploadState.IN_PROGRESS : UploadState.COMPLETED));
+                                      : (offset + read < fileSize ? UploadState.IN_PROGRESS : UploadState.COMPLETED);
                     if (read < 10000)
                     {
                         // Shrinks the buffer so the last, shorter block is sent without stale
@@ -420,7 +420,7 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
                         Array.Resize(ref block, read);
                     }
                     serviceClient.WriteMultipartFile(username, password, sessionKey, fileName, fileType,
-                        ChecksumTypes.MD5, (uint)fileSize, (uint)read, block, (UploadState)uploadState);
+                        ChecksumTypes.MD5, (uint)fileSize, (uint)read, block, uploadState);
                     offset += read;
                 } while (uploadState != UploadState.COMPLETED);
 
