@@ -595,9 +595,7 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
         // Returns IP without port number if there any
         private static string StripPortFromIP(string ipAddress)
         {
-            var temp = ipAddress.Split(':');
-
-            return temp[0];
+            return ipAddress.Split(':')[0];
         }
 
         // Validate the CRC of the file given in file argument
