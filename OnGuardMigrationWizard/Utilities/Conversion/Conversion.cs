@@ -431,11 +431,11 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
                     // https request after it has its result and errors ignored.
                     serviceClient.ValidateFirmwareCksum(username, password, fileName, 1); // == Controller type
 
-                    using (var wp = new WebClient())
+                    using (var webClient = new WebClient())
                     {
                         try
                         {
-                            using (wp.OpenRead("https://" + ipAddr))
+                            using (webClient.OpenRead("https://" + ipAddr))
                             {
                                 //https
                             }
@@ -573,12 +573,12 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
             errStr = "";
 
             // Only the part before the first ':' is parsed. Any port text after it is not checked.
-            var temp = ipAddr.Split(':');
+            var parts = ipAddr.Split(':');
             var rv = false;
             try
             {
                 IPAddress ip;
-                rv = IPAddress.TryParse(temp[0], out ip);
+                rv = IPAddress.TryParse(parts[0], out ip);
                 if (!rv)
                 {
                     errStr = "Ivalid IP address";
@@ -644,16 +644,16 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
                 if (isNextArg)
                 {
                     isNextArg = false;
-                    var tempArray = new List<byte>();
+                    var bytes = new List<byte>();
                     foreach (string item in arg.Split(','))
                     {
                         // Entries that are not valid hex are dropped without notice. Values above
                         // 0xFF are cut down to their low byte by the cast. A shorter array then
                         // fails the length check during checksum validation.
-                        try { tempArray.Add((byte)Convert.ToInt16(item.Trim(), 16)); }
+                        try { bytes.Add((byte)Convert.ToInt16(item.Trim(), 16)); }
                         catch (Exception) { }
                     }
-                    chksum = tempArray.ToArray();
+                    chksum = bytes.ToArray();
                     // Only the first occurrence of the option is used. If the option is the last
                     // argument, the result stays null.
                     break;
@@ -983,7 +983,7 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
             // zeros; a part with no digits becomes 0. Example: "v02.10.rc" gives "2.10.0".
             string[] versions = version.Split ('.');
             string formattedVersion = "";
-            string temp = "";
+            string separator = "";
 
             Regex regEx = new Regex (@"\d+");
             for (int i = 0; i < versions.Length; ++i)
@@ -994,14 +994,14 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
                 {
                     // Convert.ToInt32 throws OverflowException for a digit run longer than an int
                     // can hold.
-                    formattedVersion += temp + Convert.ToString (Convert.ToInt32 (match.Value));
+                    formattedVersion += separator + Convert.ToString (Convert.ToInt32 (match.Value));
                 }
                 else
                 {
-                    formattedVersion += temp + "0";
+                    formattedVersion += separator + "0";
                 }
 
-                temp = ".";
+                separator = ".";
             }
             return formattedVersion;
         }
