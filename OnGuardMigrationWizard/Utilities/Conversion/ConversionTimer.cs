@@ -48,13 +48,13 @@ namespace OnGuardMigrationWizard.Utilities.Conversion
         /// <summary>
         /// Represents the duration of the conversion in the string format.
         /// </summary>
-        /// <param name="s">String with a TimeSpan format in it.</param>
+        /// <param name="format">String with a TimeSpan format in it.</param>
         /// <returns>The formatted duration.</returns>
-        public string ToString(string s)
+        public string ToString(string format)
         {
             // The format string follows TimeSpan formatting, for example "hh\:mm\:ss"; an invalid
             // format throws FormatException.
-            return _time.ToString(s);
+            return _time.ToString(format);
         }
     }
 }
