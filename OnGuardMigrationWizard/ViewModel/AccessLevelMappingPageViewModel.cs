@@ -155,12 +155,12 @@ namespace OnGuardMigrationWizard.ViewModel
         {
           // 0 means no stored mapping. Both 0 and -2 resolve to the same-named level, so a re-run
           // does not create it a second time.
-          OnGuardAccessLevelID = ogAccessLevel == 0 || ogAccessLevel == -2 ? _nameDuplicated.ID : ogAccessLevel;
+          OnGuardAccessLevelID = ogAccessLevel == 0 || ogAccessLevel == MapSettings.CreateNewID ? _nameDuplicated.ID : ogAccessLevel;
         }
         else
         {
           // A rule with no stored mapping defaults to "create new" (-2).
-          OnGuardAccessLevelID = ogAccessLevel == 0 ? -2 : ogAccessLevel;
+          OnGuardAccessLevelID = ogAccessLevel == 0 ? MapSettings.CreateNewID : ogAccessLevel;
         }
 
         TruPortalAccessLevel = tpAccessLevel;
@@ -178,12 +178,12 @@ namespace OnGuardMigrationWizard.ViewModel
           // to leave that ID's group.
           RemoveFromDuplicatedMappingsList();
 
-          if (value == -1)
+          if (value == MapSettings.DoNotMapID)
           {
             // Do not map
             OnGuardAccessLevel = _ogAccessLevels[0];
           }
-          else if (value == -2)
+          else if (value == MapSettings.CreateNewID)
           {
             // Create new item (-2 will also be arriving in the import process as the id of the new item created)
 
@@ -339,8 +339,8 @@ namespace OnGuardMigrationWizard.ViewModel
         {
           // This inserts into the caller's list, so the list passed in is changed. The two indices
           // here are the ones MappingRule relies on.
-          value.Insert(0, new AccessLevelComboBoxItem(-1, StringResources.DoNotMap));
-          value.Insert(1, new AccessLevelComboBoxItem(-2, StringResources.CreateNew));
+          value.Insert(0, new AccessLevelComboBoxItem(MapSettings.DoNotMapID, StringResources.DoNotMap));
+          value.Insert(1, new AccessLevelComboBoxItem(MapSettings.CreateNewID, StringResources.CreateNew));
           _ogAccessLevels = value;
 
           _ogAccessLevelsWithoutCreate.Clear();
@@ -435,7 +435,7 @@ namespace OnGuardMigrationWizard.ViewModel
     public override bool OnNavigateNext()
     {
       //Check if any mapping is null (-1)
-      if (MappingRules.Find(x => x.OnGuardAccessLevelID == -1) != null &&
+      if (MappingRules.Find(x => x.OnGuardAccessLevelID == MapSettings.DoNotMapID) != null &&
         !Dialogs.AskYesNo(StringResources.ExitMappingPageEmptyMappingQuestion))
         return false;
 

@@ -210,7 +210,7 @@ namespace OnGuardMigrationWizard.ViewModel
                 // name. Any other key drops the level.
                 if (mapAccessLevel.Key > 0)
                     mapResult.Add(mapAccessLevel.Value);
-                else if (mapAccessLevel.Key == -2)
+                else if (mapAccessLevel.Key == MapSettings.CreateNewID)
                     mapResult.Add(panelAccessLevel.name);
             }
             return mapResult;
