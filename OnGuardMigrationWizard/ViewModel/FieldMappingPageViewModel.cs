@@ -73,7 +73,7 @@ namespace OnGuardMigrationWizard.ViewModel
           get { return _onGuardFieldID; }
           set
           {
-            UInt32 temp = 0;
+            UInt32 errorCode = 0;
             if (value != -1)
             {
               if (typeof(OnGuardField.FieldType).IsEnumDefined(value))
@@ -93,27 +93,27 @@ namespace OnGuardMigrationWizard.ViewModel
                 {
                   // Bit flags: 1 for not unique, 2 for not convertible, 4 for invalid value. A
                   // rule that is both not unique and not convertible gets 3.
-                  temp = (uint)((e.IsNotUnique ? 1 : 0) |
-                                (e.IsNotConvertible ? 2 : 0) |
-                                (e.HasInvalidValue ? 4 : 0));
+                  errorCode = (uint)((e.IsNotUnique ? 1 : 0) |
+                                     (e.IsNotConvertible ? 2 : 0) |
+                                     (e.HasInvalidValue ? 4 : 0));
                 }
                 catch
                 {
                   // Any other failure during verification is reported as bit 8, the same code an
                   // undefined enum value gets.
-                  temp = (uint)8;
+                  errorCode = 8;
                 }
               }
               else
               {
-                temp = (uint)8;
+                errorCode = 8;
               }
             }
 
             // The value is stored even when it fails verification, so the combo box keeps the
             // user's choice and the error code explains it.
             _onGuardFieldID = value;
-            ErrorCode = temp;
+            ErrorCode = errorCode;
             RaisePropertyChanged(() => OnGuardFieldID);
           }
         }
