@@ -133,7 +133,7 @@ namespace OnGuardMigrationWizard.ViewModel
 
             // A migrated controller shows 13 in the progress bar, the value this page treats as
             // complete; otherwise the bar starts at 0.
-            Progress = IsMigrated ? 13 : 0;
+            Progress = IsMigrated ? Conversion.PROGRESSBARMAX : 0;
         }
 
         private void OnNavigateConvertPanel()
