@@ -155,20 +155,20 @@ namespace OnGuardMigrationWizard.ViewModel
                 _reportFile = CreateReportFile(report);
 
                 // Everything that touches commands, navigation, the saved configuration or message
-                // boxes is marshalled back to the UI thread; the result is passed in as res2.
-                Application.Current.Dispatcher.BeginInvoke(new Action<bool>(res2 =>
+                // boxes is marshalled back to the UI thread; the result is passed in as succeeded.
+                Application.Current.Dispatcher.BeginInvoke(new Action<bool>(succeeded =>
                 {
                     IsConversionInProgress = false;
                     CanNavigateNext = true;
                     CanNavigatePrevious = true;
-                    IsMigrated = res2;
+                    IsMigrated = succeeded;
                     // The serial number is recorded even on failure; OnEnterPage compares it with
                     // the connected controller to decide whether IsMigrated still applies.
                     _wizardData.Configuration.MigratedSerialNumber = _wizardData.WSConfig.SysInfo.serialNumber;
 
                     SaveConfig();
 
-                    if (res2)
+                    if (succeeded)
                     {
                         ShowResult(StringResources.ConversionSuccessful);
                     }                    
