@@ -426,7 +426,7 @@ namespace OnGuardMigrationWizard.ViewModel
             PrintTime(timer.ToString("mm\\:ss"));
 
             DispatcherTimer timerUpdater = null;
-            timerUpdater = new DispatcherTimer(new TimeSpan(0, 0, 1), DispatcherPriority.Normal, (param0, param1) =>
+            timerUpdater = new DispatcherTimer(new TimeSpan(0, 0, 1), DispatcherPriority.Normal, (sender, e) =>
             {
                 PrintTime(timer.ToString("mm\\:ss"));
                 // Stops after zero has been displayed, so 0 is the last value the user sees.
