@@ -367,9 +367,9 @@ namespace OnGuardMigrationWizard.ViewModel
         private static string CreateReportFile(ConversionReport report)
         {
             // Fixed name in the user's Documents folder, overwritten on every call.
-            string tempFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + "ipsdcu_report.txt";
-            report.SaveReport(tempFile);
-            return tempFile;
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + "ipsdcu_report.txt";
+            report.SaveReport(path);
+            return path;
         }
 
         /// <summary>
