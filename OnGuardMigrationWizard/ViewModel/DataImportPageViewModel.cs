@@ -465,11 +465,11 @@ namespace OnGuardMigrationWizard.ViewModel
 
         private void OnViewDataConduITLog()
         {
-            string sysDrive = Environment.GetEnvironmentVariable("windir");
+            string windowsDir = Environment.GetEnvironmentVariable("windir");
             List<string> logFilesPossibleLocations = new List<string>()
             {
-                sysDrive + @"\system32\wbem\logs" + @"\DataConduIT.log",
-                sysDrive + @"\SysWOW64\wbem\Logs" + @"\DataConduIT.log"
+                windowsDir + @"\system32\wbem\logs" + @"\DataConduIT.log",
+                windowsDir + @"\SysWOW64\wbem\Logs" + @"\DataConduIT.log"
             };
             RegistryKey regKey;
             // The registry location, when one is found, is checked before the fixed wbem paths.
