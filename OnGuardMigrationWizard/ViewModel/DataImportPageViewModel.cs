@@ -50,7 +50,7 @@ namespace OnGuardMigrationWizard.ViewModel
             CurrentCardholder = 0;
             CardholdersNotProperlyImported = 0;
             ElapsedTime = 0;
-            PageName = @StringResources.DataImportPageTitle;
+            PageName = StringResources.DataImportPageTitle;
             ImportCommand = new RelayCommand(OnImport, CanImport);
             DeleteImportedCommand = new RelayCommand(OnDeleteImported, CanDeleteImported);
             ImportButtonLabel = StringResources.Import;
