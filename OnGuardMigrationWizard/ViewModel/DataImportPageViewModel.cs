@@ -318,7 +318,7 @@ namespace OnGuardMigrationWizard.ViewModel
                                     person.ImportedID,
                                     Convert.ToInt64(badge.cardNumber),
                                     (int)badge.issueCode,
-                                    Convert.ToString(badge.pin),
+                                    badge.pin,
                                     0,
                                     badge.extendedTimes,
                                     badge.apbExempt,
