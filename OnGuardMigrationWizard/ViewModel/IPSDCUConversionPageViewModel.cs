@@ -353,10 +353,10 @@ namespace OnGuardMigrationWizard.ViewModel
             {
                 return false;
             }
-            var checkedPanels = from ipsdcu in IpsdcuList
-                                where !ipsdcu.IsMigrated
-                                select ipsdcu;
-            return checkedPanels.Any();
+            var notMigratedPanels = from ipsdcu in IpsdcuList
+                                    where !ipsdcu.IsMigrated
+                                    select ipsdcu;
+            return notMigratedPanels.Any();
         }
 
         private void IpsdcuList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
